@@ -1,0 +1,10 @@
+/// <summary>
+/// Which edge a mask covers.
+/// </summary>
+public enum MaskType
+{
+	Top,
+	Bottom,
+	Left,
+	Right
+}

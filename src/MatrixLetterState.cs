@@ -1,0 +1,12 @@
+/// <summary>
+/// Per-letter visual state within the letter matrix.
+/// </summary>
+public enum MatrixLetterState
+{
+	Normal,
+	Touching,
+	Fading,
+	WrongWord,
+	Falling,
+	Landed
+}

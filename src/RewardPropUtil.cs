@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class RewardPropUtil : MonoBehaviour
+{
+    public static int PROP_REWARD_RATE_TIME = 30;
+    public static int PROP_REWARD_RATE_SHUFFLE = 20;
+    public static int PROP_REWARD_RATE_HINT = 50;
+    
+
+    public static int PROP_WHITOUT_TIME_REWARD_RATE_SHUFFLE = 40;
+    public static int PROP_WHITOUT_TIME_REWARD_RATE_HINT = 60;
+
+    public enum REWARD_PROP
+    {
+        PropTime,
+        PropShuffle,
+        PropHint,
+    }
+
+    public static REWARD_PROP GetRewardRandom(bool timeEnable)
+    {
+        // Integer Range excludes the upper bound, so randomValue is 1 to 99 inclusive.
+        int randomValue = UnityEngine.Random.Range(1, 1 + 99);
+        Debug.Log("抽奖randomValue = " + randomValue);
+
+        if (!timeEnable)
+        {
+            // Example: 1–30 gives PropTime, 31–50 PropShuffle, 51–99 PropHint.
+            return (randomValue <= PROP_REWARD_RATE_TIME) ? REWARD_PROP.PropTime : (randomValue <= PROP_REWARD_RATE_HINT) ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
+        }
+        // Example: 1–60 gives PropShuffle, 61–99 PropHint; PropTime is never returned here.
+        return (randomValue <= PROP_WHITOUT_TIME_REWARD_RATE_HINT) ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
+    }
+}
