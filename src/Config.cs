@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 
@@ -23,4 +24,36 @@ public class LevelConfig
     public int coin;
     public string json;
     public int versionCode;
+}
+
+/// <summary>
+/// A chapter group (sheet column "Name"); index is its place in LevelManager.mTopLevelConfigs.
+/// </summary>
+public class TopLevelConfig
+{
+    public string name;
+    public string landmark;
+    public int index;
+    public List<MiddleLevelConfig> middleLevels;
+
+    public TopLevelConfig()
+    {
+        middleLevels = new List<MiddleLevelConfig>();
+    }
+}
+
+/// <summary>
+/// A chapter (sheet column "Chapter"); parent is the object form of parentIndex.
+/// </summary>
+public class MiddleLevelConfig
+{
+    public int index;
+    public int parentIndex;
+    public TopLevelConfig parent;
+    public List<LevelConfig> levels;
+
+    public MiddleLevelConfig()
+    {
+        levels = new List<LevelConfig>();
+    }
 }

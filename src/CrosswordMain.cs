@@ -405,9 +405,8 @@ public class CrosswordMain : LayerMain {
 			data.SetIntInArray("level_version_code", mCurrentLevelId, level.versionCode);
 		}
 		SetPuzzle(level.json, false);
-		// The "Level 0" prefix is prepended even for two-digit levels, so index 11 gives "Level
-		// 012".
-		SceneUtil.SetTitle(gameObject, "Level 0" + (mCurrentLevelIndex + 1));
+		// Padded to two digits: index 0 gives "Level 01" and index 11 gives "Level 12".
+		SceneUtil.SetTitle(gameObject, "Level " + (mCurrentLevelIndex + 1).ToString("00"));
 		Sprite landmarkImage =
 			ResourceManager.LoadSprite("UIRes/Landmark/landmark_" + mCurrentMiddleLevelConfig.parent.landmark, true);
 		SceneUtil.SetImage(SceneUtil.FindChild(gameObject, "Landmark"), landmarkImage);

@@ -219,6 +219,7 @@ public class CrosswordPanel : MonoBehaviour
                     cell.mLetterImages = mLetterImages;
                     cell.mBgImage1 = m_LetterBg1;
                     cell.mBgImage2 = m_LetterBg2;
+                    cell.mBgImageSpecial = m_LetterBgSpecial;
                     mCells.Add(cell);
                     mCellMap[row, col] = cell;
                     cell.letter = chr;
@@ -497,7 +498,7 @@ public class CrosswordPanel : MonoBehaviour
     /// </summary>
     /// <param name="videoHint">是否是通过视频来提示的</param>
     /// <returns>提示失败，则返回 false</returns>
-    public bool Hint(bool videoHint)
+    public bool Hint(bool videoHint = false)
     {
         // Returns true with nothing revealed and no coins charged when no hidden letter is left.
         if (mLetterCount[(int)LetterState.Invisible] <= 0)

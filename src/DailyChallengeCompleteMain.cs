@@ -65,8 +65,8 @@ public class DailyChallengeCompleteMain : LayerMain
                 if (mProgress == 100)
                 {
                     Message msgAddStar = Message.Obtain(
-                        (int) DailyChallengeCompleteResultMsgType
-                            .DailyChallengeCompleteResultMsgType_AddStar, (int) mDayHash);
+                        (int) MsgCode
+                            .MSG_ON_DAILY_CHALLENGE_COMPLETE_HIDE, (int) mDayHash);
                     m_GameMain.DispatchMessage("DailyChallenge", msgAddStar);
                 }
 
@@ -78,8 +78,8 @@ public class DailyChallengeCompleteMain : LayerMain
                 break;
             case "try_again":
                 AdManager.ShowFullScreenAd();
-                Message msgRestart = Message.Obtain((int) DailyChallengeCompleteResultMsgType
-                    .DailyChallengeCompleteResultMsgType_Restart, (int) mDayHash);
+                Message msgRestart = Message.Obtain((int) MsgCode
+                    .MSG_DAILY_CHALLENGE_START_GAME, (int) mDayHash);
                 m_GameMain.PushLayer("MatrixMode", false, msgRestart);
                 AppUtils.Upload101("word_daily_replay", string.Empty, string.Empty, mDifficultyTabId, true);
                 break;
@@ -97,8 +97,8 @@ public class DailyChallengeCompleteMain : LayerMain
         if (mProgress == 100)
         {
             Message msgAddStar = Message.Obtain(
-                (int) DailyChallengeCompleteResultMsgType
-                    .DailyChallengeCompleteResultMsgType_AddStar, (int) mDayHash);
+                (int) MsgCode
+                    .MSG_ON_DAILY_CHALLENGE_COMPLETE_HIDE, (int) mDayHash);
             m_GameMain.DispatchMessage("DailyChallenge", msgAddStar);
         }
     }
@@ -108,7 +108,7 @@ public class DailyChallengeCompleteMain : LayerMain
         int what = msg.what;
         switch (what)
         {
-            case (int) DailyChallengeResultMsgType.DailyChallengeResultMsgType_DisplayComplete:
+            case (int) MsgCode.MSG_ON_DAILY_CHALLENGE_COMPLETE_SHOW:
                
                 //进度条显示部分,成绩超过100，显示100%成功
                 mScore = msg.arg1;

@@ -53,7 +53,7 @@ public class Dialog : LayerMain {
 	/// parent is the child named "mask" if present, else this dialog. The rect corners are
 	/// converted into the parent's local space and rounded to whole units.
 	/// </summary>
-	public RectTransform AddMask(RectTransform refRt, Vector2 margin, MaskType maskType, string color) {
+	public RectTransform AddMask(RectTransform refRt, Vector2 margin, MaskType maskType, string color = null) {
 		var c = string.IsNullOrEmpty(color) ? DEFAULT_MASK_COLOR : ColorUtil.HexToColor(color);
 		RectTransform paRt = SceneUtil.FindChildRectTransform(transform, "mask");
 		if (paRt == null) {
@@ -119,7 +119,7 @@ public class Dialog : LayerMain {
 	/// Top and bottom span the full width and the sides fill between them, leaving a hole around
 	/// refRt.
 	/// </summary>
-	public void AddMaskAround(RectTransform refRt, Vector2 margin, string color) {
+	public void AddMaskAround(RectTransform refRt, Vector2 margin, string color = null) {
 		AddMask(refRt, margin, MaskType.Top, color);
 		AddMask(refRt, margin, MaskType.Left, color);
 		AddMask(refRt, margin, MaskType.Right, color);

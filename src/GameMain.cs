@@ -317,7 +317,7 @@ public class GameMain : LayerManager
             case "set_coin":
                 GameData gd = GameData.GetInstance();
                 // Negative values are clamped to 0 coins.
-                gd.SetInt(GameDataKeys.COINS, Mathf.Max(0, arg1));
+                gd.SetInt(KeyDef.GD_COINS, Mathf.Max(0, arg1));
                 break;
             default:
                 if (extra.StartsWith(GoldenFinger.DELETE_KEY_PREFIX))

@@ -24,7 +24,7 @@ public class LuckyConfig
 			return mRewardBean;
 		}
 		// Running sums give bounds 35, 60, 75, 80; Random.Range draws 0 to 79 and the first bound
-		// not below it wins.
+		// above it wins.
 		sSumPercent = 0;
 		for (int i=0;i< sRewards.Count;i++)
 		{
@@ -34,7 +34,7 @@ public class LuckyConfig
 
 		int count=Random.Range(0,sSumPercent);
 		for(int i=0;i<sRewards.Count;i++){
-			if (count <= sRewards[i].mRightPercent)
+			if (count < sRewards[i].mRightPercent)
 			{
 				mRewardBean = sRewards[i];
 				return mRewardBean;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using JALVEDOR.DMSystem;
 
 public class MatrixModeMain : LayerMain
 {
@@ -822,9 +821,10 @@ public class MatrixModeMain : LayerMain
             return;
         }
 
-        // The word that first reaches the target plays no success sound.
+        // The word that first reaches the target plays the target sound instead of the success one.
         if (mScore >= mTargetScore && !mHasPlayTargetMusic) {
             mHasPlayTargetMusic = true;
+            GameMain.PlaySound(ResourceDef.MUSIC_DAILY_CHALLENGE_TARGET);
             return;
         }
 

@@ -67,7 +67,7 @@ public class ResourceManager:object
         return ret;
     }
 
-    public static GameObject LoadPrefab(string path, bool caching)
+    public static GameObject LoadPrefab(string path, bool caching = false)
     {
         return LoadResource(path, caching) as GameObject;
     }
@@ -113,7 +113,7 @@ public class ResourceManager:object
         return JSON.Parse(asset.text);
     }
 
-	public static AudioClip LoadAudioClip(string name, bool caching)
+	public static AudioClip LoadAudioClip(string name, bool caching = true)
 	{
 		string path = "Music/" + name;
         FileNotFoundException error = new FileNotFoundException(path);

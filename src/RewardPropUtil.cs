@@ -28,7 +28,7 @@ public class RewardPropUtil : MonoBehaviour
             // Example: 1–30 gives PropTime, 31–50 PropShuffle, 51–99 PropHint.
             return (randomValue <= PROP_REWARD_RATE_TIME) ? REWARD_PROP.PropTime : (randomValue <= PROP_REWARD_RATE_HINT) ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
         }
-        // Example: 1–60 gives PropShuffle, 61–99 PropHint; PropTime is never returned here.
-        return (randomValue <= PROP_WHITOUT_TIME_REWARD_RATE_HINT) ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
+        // Example: 1–40 gives PropShuffle, 41–99 PropHint; PropTime is never returned here.
+        return (randomValue <= PROP_WHITOUT_TIME_REWARD_RATE_SHUFFLE) ? REWARD_PROP.PropShuffle : REWARD_PROP.PropHint;
     }
 }

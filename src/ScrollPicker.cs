@@ -283,8 +283,9 @@ public class ScrollPicker : ScrollRect
             }
         }
 
-        // The snap target comes from the release velocity.
-        ScrollToItem(GetNextIndex());
+        // Snaps to the item the release velocity points to, unless the current one is still ten
+        // times closer to the centre.
+        ScrollToItem(focusIndex);
     }
 
     private int GetNextIndex()
