@@ -22,8 +22,8 @@ public static class MotivateWordUtil
 
     /// <summary>
     /// type -1 means no condition matched and shows nothing. rewardWord may carry an Image (it gets
-    /// the word's sprite) and/or a Text (it gets the word). The hide timer runs on layerRoot's
-    /// LayerMain.
+    /// the word's sprite) and/or a Text (it gets the word). The hide timer runs on the animation host
+    /// "Main", which stays active while layerRoot is hidden (the complete screen hides it).
     /// </summary>
     public static void ShowMotivateWord(int type, GameObject layerRoot, GameObject rewardWordBg, GameObject rewardWord)
     {
@@ -46,7 +46,7 @@ public static class MotivateWordUtil
         rewardWord.SetActive(true);
         GameMain.PlaySound(ResourceDef.MUSIC_REWARD_WORD);
         UIAnimationManager.StartAnimation(ANIMATION, rewardWord.transform);
-        layerRoot.GetComponent<LayerMain>().StartCoroutine(Hide(++sShowCount, rewardWordBg, rewardWord));
+        GameObject.Find("/Main").GetComponent<UIAnimationManager>().StartCoroutine(Hide(++sShowCount, rewardWordBg, rewardWord));
     }
 
     private static IEnumerator Hide(int showCount, GameObject rewardWordBg, GameObject rewardWord)

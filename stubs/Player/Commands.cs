@@ -304,12 +304,14 @@ public static class Commands
         string text = parts.Length > 1 ? parts[1] : string.Empty;
         GameObject go = FindOrSay(spec);
         InputField input = go == null ? null : go.GetComponent<InputField>();
-        if (input == null)
+        if (input != null)
         {
-            NativeSide.Print(go == null ? string.Empty : "not an input field: " + spec);
-            return;
+            input.text = text;
         }
-        input.text = text;
+        else if (go != null)
+        {
+            NativeSide.Print("not an input field: " + spec);
+        }
     }
 
     /// <summary>What the native side does with UnitySendMessage: "OBJECT METHOD ARGUMENT".</summary>

@@ -5,7 +5,6 @@ using UnityEngine;
 
 public static class NativeSide
 {
-    public const string BRIDGE_CLASS = "com.unity3d.player.NativeBridge";
     public const int BANNER_HEIGHT = 150;
 
     /// <summary>Purchases come back paid only when a test sets this; the player never does.</summary>
@@ -42,31 +41,31 @@ public static class NativeSide
         return text;
     }
 
+    /// <summary>The calls AppUtils makes on com.unity3d.player.NativeBridge, the only class the game uses.</summary>
     private static object Call(string className, string method, object[] args)
     {
-        if (className != BRIDGE_CLASS)
-        {
-            Print("native <- unknown class " + className + "." + method);
-            return null;
-        }
         if (method == "sendHostMessage")
         {
             Print("native <- " + args[0]);
             OnHostMessage(Message.Obtain((string)args[0]));
             return null;
         }
-        Print("native <- " + method + "(" + string.Join(", ", args) + ")");
+        object result = null;
         switch (method)
         {
             case "hasMarket":
             case "hasNetwork":
-                return true;
+                result = true;
+                break;
             case "isGoldernFingerEnabled":
-                return false;
+                result = false;
+                break;
             case "getVersionName":
-                return "1.0";
+                result = "1.0";
+                break;
         }
-        return null;
+        Print("native <- " + method + "(" + string.Join(", ", args) + ")" + (result == null ? string.Empty : " = " + result));
+        return result;
     }
 
     private static void OnHostMessage(Message msg)

@@ -40,7 +40,8 @@ namespace UnityEngine
     }
 
     // Keeps its parameters; plays no clips. Animation events are named by the view ("events": trigger or
-    // state name -> method) and sent to the GameObject eventDelay seconds after the trigger.
+    // state name -> method) and sent to the GameObject eventDelay seconds after the trigger. A key
+    // "trigger,param=value" fires only while that int parameter holds the value (a transition condition).
     public class Animator : Behaviour
     {
         public float speed = 1f;
@@ -85,6 +86,15 @@ namespace UnityEngine
         }
 
         private void RaiseEvent(string key)
+        {
+            RaiseEventKey(key);
+            foreach (KeyValuePair<string, int> p in mIntegers)
+            {
+                RaiseEventKey(key + "," + p.Key + "=" + p.Value);
+            }
+        }
+
+        private void RaiseEventKey(string key)
         {
             string method;
             if (events != null && events.TryGetValue(key, out method))
