@@ -236,8 +236,6 @@ public class CrosswordTests
     {
         PlayLevel(7);
         Run("drag s t a t#2 e", "drag e a t", "drag s a t");
-        Assert.Equal("Crossword", Top());
-        Run("wait 3");
         Assert.Equal("Complete", Top());
         Assert.Equal("127", TextOf("Complete/coin_text"));
         Assert.Equal("8/8", TextOf("progress_text"));

@@ -76,20 +76,29 @@ public static class Commands
         return NativeSide.TakeLog();
     }
 
-    /// <summary>Runs frames for SETTLE_MIN, then on while UI animations run or native replies are due.</summary>
+    /// <summary>
+    /// Runs frames until SETTLE_MIN has passed with no UI animation running, no coin flying and no
+    /// native reply due, or SETTLE_MAX in all.
+    /// </summary>
     public static void Settle()
     {
         float time = 0;
-        while (time < SETTLE_MIN || (time < SETTLE_MAX && (NativeSide.Pending > 0 || Animating())))
+        float quiet = 0;
+        while (quiet < SETTLE_MIN && time < SETTLE_MAX)
         {
             EngineHost.Frame();
             time += EngineHost.FrameTime;
+            quiet = NativeSide.Pending > 0 || Animating() ? 0 : quiet + EngineHost.FrameTime;
         }
     }
 
     private static bool Animating()
     {
         if (GameScene.Main != null && (bool)sLayerAnimating.GetValue(GameScene.Main))
+        {
+            return true;
+        }
+        if (GameObject.Find("/AwingCoin(Clone)") != null)
         {
             return true;
         }
