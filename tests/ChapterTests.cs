@@ -11,30 +11,7 @@ public class ChapterTests
 {
     public ChapterTests()
     {
-        Fresh();
-        GameScene.Build();
-        Run("click next_page_1", "click next_page_2", "click got_it");
-    }
-
-    public static string Run(params string[] lines)
-    {
-        string output = string.Empty;
-        foreach (string line in lines)
-        {
-            output += Commands.Run(line);
-        }
-        return output;
-    }
-
-    public static string Top()
-    {
-        List<LayerMain> stack = Commands.LayerStack();
-        return stack[stack.Count - 1].name;
-    }
-
-    public static string TextOf(string spec)
-    {
-        return Commands.Find(spec).GetComponent<Text>().text;
+        StartPlaying();
     }
 
     private static GameData Data

@@ -12,35 +12,12 @@ public class CrosswordTests
 {
     public CrosswordTests()
     {
-        Fresh();
-        GameScene.Build();
-        Run("click next_page_1", "click next_page_2", "click got_it");
-    }
-
-    private static string Run(params string[] lines)
-    {
-        string output = string.Empty;
-        foreach (string line in lines)
-        {
-            output += Commands.Run(line);
-        }
-        return output;
+        StartPlaying();
     }
 
     private static GameData Data
     {
         get { return GameData.GetInstance(); }
-    }
-
-    private static string Top()
-    {
-        List<LayerMain> stack = Commands.LayerStack();
-        return stack[stack.Count - 1].name;
-    }
-
-    private static string TextOf(string spec)
-    {
-        return Commands.Find(spec).GetComponent<Text>().text;
     }
 
     private static string Sound()
@@ -65,12 +42,6 @@ public class CrosswordTests
                 : cell.letterState == LetterState.Hint ? '?' : '.';
         }
         return cells;
-    }
-
-    /// <summary>From a crossword screen to level id through the golden finger, Pause, home and play.</summary>
-    private static void PlayLevel(int id)
-    {
-        Run("host Game HandleAppMessage 4104|" + id + "|0|set_level", "click pause", "click home", "click play");
     }
 
     // Level 0: "##c|##a|act" (cat down, the special word; act across), keyboard "atc".

@@ -19,26 +19,6 @@ public class DailyChallengeTests
         Fresh();
     }
 
-    private static string Run(string line)
-    {
-        return Commands.Run(line);
-    }
-
-    private static string Top()
-    {
-        return Commands.Stack().Substring(Commands.Stack().LastIndexOf(' ') + 1);
-    }
-
-    private static string Text(string spec)
-    {
-        return Commands.Find(spec).GetComponent<Text>().text;
-    }
-
-    private static bool Shown(string spec)
-    {
-        return Commands.Find(spec) != null;
-    }
-
     private static string MonthName(DateTime date)
     {
         return date.ToString("MMMM", new CultureInfo("en-us")).ToUpper();
@@ -79,7 +59,7 @@ public class DailyChallengeTests
         Run("key escape");
         Run("click pause");
         Run("click home");
-        Assert.Equal("LV 10 TO UNLOCK", Text("daily_challenge_text"));
+        Assert.Equal("LV 10 TO UNLOCK", TextOf("daily_challenge_text"));
         Run("click daily_challenge");
         Assert.Equal("Home", Top());
 
@@ -89,23 +69,23 @@ public class DailyChallengeTests
         GameData.GetInstance().SetBool("daily_challenge_guide_finish", true);
         Run("click daily_challenge");
         Assert.Equal("DailyChallenge", Top());
-        Assert.Equal(MonthName(sToday), Text("month"));
+        Assert.Equal(MonthName(sToday), TextOf("month"));
         Assert.Equal("" + sToday.Day, Commands.Find("bg_today").transform.parent.Find("number").GetComponent<Text>().text);
-        Assert.Equal("0", Text("total_point"));
+        Assert.Equal("0", TextOf("total_point"));
         Assert.False(Shown("next_month"));
 
         Run("click prev_month");
-        Assert.Equal(MonthName(lastMonth), Text("month"));
+        Assert.Equal(MonthName(lastMonth), TextOf("month"));
         Assert.False(Shown("prev_month"));
         Run("click next_month");
-        Assert.Equal(MonthName(sToday), Text("month"));
+        Assert.Equal(MonthName(sToday), TextOf("month"));
         Assert.False(Shown("next_month"));
 
         Run("click " + Day(1));
         Assert.Equal("1", Commands.Find("bg_today").transform.parent.Find("number").GetComponent<Text>().text);
         Run("click start");
         Assert.Equal("DailyChallengeTargetScore", Top());
-        Assert.Equal(MonthName(sToday).Substring(0, 3) + " 1", Text("date_text"));
+        Assert.Equal(MonthName(sToday).Substring(0, 3) + " 1", TextOf("date_text"));
     }
 
     [Fact]
@@ -113,21 +93,21 @@ public class DailyChallengeTests
     {
         OpenCalendar(100, 2);
         Result(60, 100, sTodayHash);
-        Assert.Equal(("TODAY", "60", "60"), (Text("today_text"), Text("today_points"), Text("total_points")));
+        Assert.Equal(("TODAY", "60", "60"), (TextOf("today_text"), TextOf("today_points"), TextOf("total_points")));
         Assert.True(Shown("try_again") && Shown("leave") && Shown("star_fail"));
         Assert.False(Shown("complete"));
         Run("click leave");
         Assert.Equal("DailyChallenge", Top());
-        Assert.Equal("60", Text("total_point"));
+        Assert.Equal("60", TextOf("total_point"));
 
         Result(40, 100, sTodayHash);
-        Assert.Equal(("60", "60"), (Text("today_points"), Text("total_points")));
+        Assert.Equal(("60", "60"), (TextOf("today_points"), TextOf("total_points")));
         Run("click try_again");
         Assert.Equal("DailyChallengeTargetScore", Top());
         Run("click ok");
 
         Result(150, 100, sTodayHash);
-        Assert.Equal(("150", "150"), (Text("today_points"), Text("total_points")));
+        Assert.Equal(("150", "150"), (TextOf("today_points"), TextOf("total_points")));
         Assert.True(Shown("complete") && Shown("star_complete"));
         Assert.False(Shown("try_again") || Shown("leave"));
         Run("click complete");
@@ -136,7 +116,7 @@ public class DailyChallengeTests
         GameData gd = GameData.GetInstance();
         // The third star opens the first chest: +20 coins.
         Assert.Equal((3, 120, 1), (gd.GetInt("daily_challenge_stars_num"), gd.GetInt("coins"), gd.GetInt("daily_challenge_complete_count")));
-        Assert.Equal("120", Text("coin_text"));
+        Assert.Equal("120", TextOf("coin_text"));
         Assert.True(Shown("chest1/light1"));
         Assert.True(DailyScoreUtil.GetDailyChallengeResult(sTodayHash));
 
@@ -144,7 +124,7 @@ public class DailyChallengeTests
         Run("click complete");
         Run("wait 6");
         Assert.Equal((3, 120), (gd.GetInt("daily_challenge_stars_num"), gd.GetInt("coins")));
-        Assert.Equal("200", Text("total_point"));
+        Assert.Equal("200", TextOf("total_point"));
     }
 
     [Fact]
@@ -183,20 +163,20 @@ public class DailyChallengeTests
         Run("click start");
         Run("click ok");
         Run("wait 2");
-        string time = Text("time_text");
+        string time = TextOf("time_text");
         Assert.NotEqual("3:00", time);
         Run("host Game HandleAppMessage 12|0|0|1000");
         Run("wait 5");
-        Assert.Equal(time, Text("time_text"));
+        Assert.Equal(time, TextOf("time_text"));
         Run("host Game HandleAppMessage 13|0|0|6000");
         Run("wait 2");
-        Assert.NotEqual(time, Text("time_text"));
+        Assert.NotEqual(time, TextOf("time_text"));
 
         Run("click pause");
         Assert.Equal("DailyChallengePause", Top());
-        time = Text("time_text");
+        time = TextOf("time_text");
         Run("wait 3");
-        Assert.Equal(time, Text("time_text"));
+        Assert.Equal(time, TextOf("time_text"));
         Run("click resume");
         Assert.Equal("MatrixMode", Top());
         Run("key escape");

@@ -15,16 +15,6 @@ public class MatrixModeTests
         Fresh();
     }
 
-    private static string Run(string line)
-    {
-        return Commands.Run(line);
-    }
-
-    private static string Text(string spec)
-    {
-        return Commands.Find(spec).GetComponent<Text>().text;
-    }
-
     private static GameObject Letter(int row, int col)
     {
         return Commands.Find("letter_matrix").GetComponent<LetterMatrix>().GetCell(row, col).gameObject;
@@ -77,29 +67,29 @@ public class MatrixModeTests
         Assert.EndsWith("> MatrixModeGuide4\n", Run("wait 3"));
         Drag((0, 0), (0, 1), (0, 2));
         Assert.EndsWith("> MatrixModeGuide5\n", Run("wait 3"));
-        Assert.Equal(("0", "3:00"), (Text("score_text"), Text("time_text")));
+        Assert.Equal(("0", "3:00"), (TextOf("score_text"), TextOf("time_text")));
 
         Assert.EndsWith("> MatrixMode > DailyChallengeTargetScore\n", Run("click button_positive"));
         DateTime today = DateTime.Today;
-        Assert.Equal(ChallengeCalendar.GetMonthShortName(today.Month) + " " + today.Day, Text("date_text"));
-        Assert.Equal(("EASY", "100"), (Text("difficulty"), Text("target_score")));
+        Assert.Equal(ChallengeCalendar.GetMonthShortName(today.Month) + " " + today.Day, TextOf("date_text"));
+        Assert.Equal(("EASY", "100"), (TextOf("difficulty"), TextOf("target_score")));
         Run("click ok");
 
         // z-s-a is no word: refused, nothing moves.
         GameObject z = Letter(4, 0);
         Drag((4, 0), (3, 0), (2, 0));
         Run("wait 3");
-        Assert.Equal("0", Text("score_text"));
+        Assert.Equal("0", TextOf("score_text"));
         Assert.Same(z, Letter(4, 0));
         // d-o-w-n scores 4*2*8; the letter above the column-1 gap falls in and the board is full again.
         GameObject above = Letter(3, 1);
         Drag((2, 1), (1, 1), (1, 2), (0, 2));
         Run("wait 3");
-        Assert.Equal(("64", "100"), (Text("score_text"), Text("target_score_text")));
+        Assert.Equal(("64", "100"), (TextOf("score_text"), TextOf("target_score_text")));
         Assert.Same(above, Letter(1, 1));
         Assert.Null(Commands.Find("score_popup"));
         Assert.All(Board(), letter => Assert.True(letter.activeSelf));
-        Assert.StartsWith("2:5", Text("time_text"));
+        Assert.StartsWith("2:5", TextOf("time_text"));
     }
 
     [Fact]
@@ -111,20 +101,21 @@ public class MatrixModeTests
             gd.SetIntInArray("daily_challenge_day_hashes", 0, 1);
             gd.SetIntInArray("daily_challenge_day_hashes", 1, 2);
         });
-        Assert.Equal("150", Text("target_score"));
+        Assert.Equal("150", TextOf("target_score"));
         Run("click ok");
         Assert.Null(Commands.Find("arrow"));
         Run("click prop_hint");
-        Assert.Equal("95", Text("coin_text"));
+        Assert.Equal("95", TextOf("coin_text"));
         Assert.NotNull(Commands.Find("arrow"));
         GameObject[] board = Board();
         Run("click prop_shuffle");
-        Assert.Equal("85", Text("coin_text"));
+        Assert.Equal("85", TextOf("coin_text"));
         Assert.NotEqual(board, Board());
+        // +60 s once, after the count-down's add-time event; a second press neither charges nor adds.
         Run("click prop_time");
         Run("click prop_time");
-        Assert.Equal("65", Text("coin_text"));
-        Assert.StartsWith("3:5", Text("time_text"));
+        Assert.Equal("65", TextOf("coin_text"));
+        Assert.StartsWith("3:5", TextOf("time_text"));
 
         Run("host Game HandleAppMessage 4104|25|0|set_coin");
         Assert.EndsWith("> MatrixMode > Shop\n", Run("click prop_hint"));

@@ -15,41 +15,12 @@ public class OfferTests
 
     public OfferTests()
     {
-        Fresh();
-        GameScene.Build();
-        Run("click next_page_1", "click next_page_2", "click got_it");
-    }
-
-    private static string Run(params string[] lines)
-    {
-        string output = string.Empty;
-        foreach (string line in lines)
-        {
-            output += Commands.Run(line);
-        }
-        return output;
-    }
-
-    private static string Top()
-    {
-        List<LayerMain> stack = Commands.LayerStack();
-        return stack[stack.Count - 1].name;
-    }
-
-    private static string TextOf(string spec)
-    {
-        return Commands.Find(spec).GetComponent<Text>().text;
+        StartPlaying();
     }
 
     private static float Y(string spec)
     {
         return ((RectTransform)Commands.Find(spec).transform).anchoredPosition.y;
-    }
-
-    /// <summary>From a crossword screen to level id through the golden finger, Pause, home and play.</summary>
-    private static string PlayLevel(int id)
-    {
-        return Run("host Game HandleAppMessage 4104|" + id + "|0|set_level", "click pause", "click home", "click play");
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Xunit;
-using static ChapterTests;
 using static TestSupport;
 
 /// <summary>
@@ -10,14 +9,8 @@ public class SettingsTests
 {
     public SettingsTests()
     {
-        Fresh();
-        GameScene.Build();
-        Run("click next_page_1", "click next_page_2", "click got_it", "click pause", "click settings");
-    }
-
-    private static bool Shown(string spec)
-    {
-        return Commands.Find(spec) != null;
+        StartPlaying();
+        Run("click pause", "click settings");
     }
 
     [Fact]

@@ -15,11 +15,6 @@ public class StartTests
         GameScene.Build();
     }
 
-    private static string TextOf(string spec)
-    {
-        return Commands.Find(spec).GetComponent<Text>().text;
-    }
-
     private static void Restart()
     {
         TestSupport.Restart();

@@ -79,6 +79,53 @@ public static class TestSupport
     }
 
     /// <summary>
+    /// A fresh first start with the new-player guide paged through and closed: level id 0 on Crossword.
+    /// </summary>
+    public static void StartPlaying()
+    {
+        Fresh();
+        GameScene.Build();
+        Run("click next_page_1", "click next_page_2", "click got_it");
+    }
+
+    /// <summary>
+    /// Player commands, one after the other; returns all they printed.
+    /// </summary>
+    public static string Run(params string[] lines)
+    {
+        string output = string.Empty;
+        foreach (string line in lines)
+        {
+            output += Commands.Run(line);
+        }
+        return output;
+    }
+
+    /// <summary>
+    /// From a crossword screen to level id through the golden finger, Pause, home and play.
+    /// </summary>
+    public static string PlayLevel(int id)
+    {
+        return Run("host Game HandleAppMessage 4104|" + id + "|0|set_level", "click pause", "click home", "click play");
+    }
+
+    public static string Top()
+    {
+        List<LayerMain> stack = Commands.LayerStack();
+        return stack[stack.Count - 1].name;
+    }
+
+    public static string TextOf(string spec)
+    {
+        return Commands.Find(spec).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    public static bool Shown(string spec)
+    {
+        return Commands.Find(spec) != null;
+    }
+
+    /// <summary>
     /// Points Resources at a sheet with one row per item of layout, a top-level letter and a chapter
     /// digit ("A1 A1 A2 B1": levels count up inside a chapter; coin = row index; every level is the
     /// map "cat|#c#|#t#") and runs LevelManager.LoadLevels.
