@@ -36,18 +36,18 @@ namespace UnityEngine
             string file = Path.Combine(EngineHost.ResourcesRoot, path);
             string leaf = path.Substring(path.LastIndexOf('/') + 1);
             Object result = null;
-            if (File.Exists(file + ".prefab.json"))
+            if (sprite)
+            {
+                result = Sprite.Create(new Texture2D(), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 100, 0,
+                    SpriteMeshType.FullRect, new Vector4(0, 0, 0, 0));
+            }
+            else if (File.Exists(file + ".prefab.json"))
             {
                 return LoadView(file + ".prefab.json", leaf, path);
             }
             else if (File.Exists(file + ".json") || File.Exists(file + ".txt"))
             {
                 result = new TextAsset(File.ReadAllText(File.Exists(file + ".json") ? file + ".json" : file + ".txt"));
-            }
-            else if (sprite)
-            {
-                result = Sprite.Create(new Texture2D(), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 100, 0,
-                    SpriteMeshType.FullRect, new Vector4(0, 0, 0, 0));
             }
             else if (path.StartsWith("Music/"))
             {
