@@ -6,28 +6,14 @@ using UnityEngine;
 /// </summary>
 public class AppUtils
 {
-    private const string BRIDGE_CLASS = "com.unity3d.player.NativeBridge";
-
-    private static AndroidJavaClass sBridge;
-
-    private static AndroidJavaClass Bridge
-    {
-        get
-        {
-            if (sBridge == null)
-            {
-                sBridge = new AndroidJavaClass(BRIDGE_CLASS);
-            }
-            return sBridge;
-        }
-    }
+    private static readonly AndroidJavaClass sBridge = new AndroidJavaClass("com.unity3d.player.NativeBridge");
 
     /// <summary>
     /// Sends "what|arg1|arg2", the text Message.Obtain(string) reads.
     /// </summary>
     public static void SendHostMessage(int what, int arg1, int arg2)
     {
-        Bridge.CallStatic("sendHostMessage", what + "|" + arg1 + "|" + arg2);
+        sBridge.CallStatic("sendHostMessage", what + "|" + arg1 + "|" + arg2);
     }
 
     /// <summary>
@@ -35,7 +21,7 @@ public class AppUtils
     /// </summary>
     public static void SendHostMessage(int what, int arg1, int arg2, string extra)
     {
-        Bridge.CallStatic("sendHostMessage", what + "|" + arg1 + "|" + arg2 + "|" + extra);
+        sBridge.CallStatic("sendHostMessage", what + "|" + arg1 + "|" + arg2 + "|" + extra);
     }
 
     /// <summary>
@@ -48,7 +34,7 @@ public class AppUtils
 
     public static void Upload101(string code, string title, string entrance, string tab, bool flag)
     {
-        Bridge.CallStatic("upload101", code, title, entrance, tab, flag);
+        sBridge.CallStatic("upload101", code, title, entrance, tab, flag);
     }
 
     public static void Upload101WithEntrance(string code, string title, string entrance)
@@ -63,31 +49,31 @@ public class AppUtils
 
     public static bool HasMarket()
     {
-        return Bridge.CallStatic<bool>("hasMarket");
+        return sBridge.CallStatic<bool>("hasMarket");
     }
 
     public static bool HasNetwork()
     {
-        return Bridge.CallStatic<bool>("hasNetwork");
+        return sBridge.CallStatic<bool>("hasNetwork");
     }
 
     public static void ReadyToHideSplashScreen(float seconds)
     {
-        Bridge.CallStatic("readyToHideSplashScreen", seconds);
+        sBridge.CallStatic("readyToHideSplashScreen", seconds);
     }
 
     public static void HideSplashScreen()
     {
-        Bridge.CallStatic("hideSplashScreen");
+        sBridge.CallStatic("hideSplashScreen");
     }
 
     public static bool IsGoldernFingerEnabled()
     {
-        return Bridge.CallStatic<bool>("isGoldernFingerEnabled");
+        return sBridge.CallStatic<bool>("isGoldernFingerEnabled");
     }
 
     public static string GetVersionName()
     {
-        return Bridge.CallStatic<string>("getVersionName");
+        return sBridge.CallStatic<string>("getVersionName");
     }
 }

@@ -34,12 +34,7 @@ public class TopLevelConfig
     public string name;
     public string landmark;
     public int index;
-    public List<MiddleLevelConfig> middleLevels;
-
-    public TopLevelConfig()
-    {
-        middleLevels = new List<MiddleLevelConfig>();
-    }
+    public List<MiddleLevelConfig> middleLevels = new List<MiddleLevelConfig>();
 }
 
 /// <summary>
@@ -50,10 +45,5 @@ public class MiddleLevelConfig
     public int index;
     public int parentIndex;
     public TopLevelConfig parent;
-    public List<LevelConfig> levels;
-
-    public MiddleLevelConfig()
-    {
-        levels = new List<LevelConfig>();
-    }
+    public List<LevelConfig> levels = new List<LevelConfig>();
 }

@@ -8,12 +8,11 @@ using UnityEngine.UI;
 public static class MotivateWordUtil
 {
     private const float SHOW_DURATION = 1f;
-    private const string SPRITE_DIR = "UIRes/RewardWord/";
     private const string ANIMATION = "login_reward_word";
 
     /// <summary>
     /// Indexed by REWARD_WORD_TYPE_*: 0 last word, 1 longest word, 2 special word, 3 first word,
-    /// 4 five in a row. The sprite of a word is SPRITE_DIR + the word in lower case.
+    /// 4 five in a row.
     /// </summary>
     private static readonly string[] WORDS = { "Excellent", "Amazing", "Awesome", "Great", "Unbelievable" };
 
@@ -21,9 +20,9 @@ public static class MotivateWordUtil
     private static int sShowCount;
 
     /// <summary>
-    /// type -1 means no condition matched and shows nothing. rewardWord may carry an Image (it gets
-    /// the word's sprite) and/or a Text (it gets the word). The hide timer runs on the animation host
-    /// "Main", which stays active while layerRoot is hidden (the complete screen hides it).
+    /// type -1 means no condition matched and shows nothing. rewardWord's Text gets the word. The
+    /// hide timer runs on the animation host "Main", which stays active while layerRoot is hidden
+    /// (the complete screen hides it).
     /// </summary>
     public static void ShowMotivateWord(int type, GameObject layerRoot, GameObject rewardWordBg, GameObject rewardWord)
     {
@@ -31,17 +30,7 @@ public static class MotivateWordUtil
         {
             return;
         }
-        string word = WORDS[type];
-        Image image = rewardWord.GetComponent<Image>();
-        if (image != null)
-        {
-            image.sprite = ResourceManager.LoadSprite(SPRITE_DIR + word.ToLower(), true);
-        }
-        Text text = rewardWord.GetComponent<Text>();
-        if (text != null)
-        {
-            text.text = word;
-        }
+        rewardWord.GetComponent<Text>().text = WORDS[type];
         rewardWordBg.SetActive(true);
         rewardWord.SetActive(true);
         GameMain.PlaySound(ResourceDef.MUSIC_REWARD_WORD);

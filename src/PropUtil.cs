@@ -40,15 +40,8 @@ public class PropUtil : MonoBehaviour
 
     void Awake()
     {
-        if (sInstance == null)
-        {
-            sInstance = this;
-            DontDestroyOnLoad(this);
-        }
-        else
-        {
-            Destroy(this);
-        }
+        sInstance = this;
+        DontDestroyOnLoad(this);
     }
 
     /// <summary>

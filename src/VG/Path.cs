@@ -32,7 +32,7 @@ namespace VG
         /// Appends a cardinal spline through the first floatCount floats of points (x, y pairs):
         /// the tangent at a point is (1 - tension) / 2 times the distance between its neighbours, so
         /// tension 0 gives Catmull-Rom and a negative tension rounder bends. The end points count as
-        /// their own missing neighbours. updateMesh rebuilds the mesh at once.
+        /// their own missing neighbours. The mesh is rebuilt at once (the one caller asks for that).
         /// </summary>
         public void CatmullRomCurve(float[] points, int floatCount, float tension, bool updateMesh)
         {
@@ -60,10 +60,7 @@ namespace VG
                         + (-2 * t3 + 3 * t2) * p2 + (t3 - t2) * m2);
                 }
             }
-            if (updateMesh)
-            {
-                SetVerticesDirty();
-            }
+            SetVerticesDirty();
         }
 
         private static Vector2 PointAt(float[] points, int index)

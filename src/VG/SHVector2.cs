@@ -8,10 +8,6 @@ namespace VG
         public float x;
         public float y;
 
-        public SHVector2()
-        {
-        }
-
         public void set(SHVector2 v)
         {
             x = v.x;

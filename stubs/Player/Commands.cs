@@ -166,6 +166,11 @@ public static class Commands
         {
             sb.Append(" <").Append(image.overrideSprite.name).Append('>');
         }
+        SpriteRenderer spriteRenderer = tr.GetComponent<SpriteRenderer>();
+        if (spriteRenderer != null && spriteRenderer.sprite != null)
+        {
+            sb.Append(" <").Append(spriteRenderer.sprite.name).Append('>');
+        }
         if (tr.GetComponent<Button>() != null)
         {
             sb.Append(" [button]");

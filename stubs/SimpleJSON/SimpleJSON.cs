@@ -17,7 +17,6 @@ namespace SimpleJSON
     public abstract class JSONNode
     {
         public virtual JSONNode this[string aKey] { get { return null; } }
-        public virtual JSONNode this[int aIndex] { get { return null; } }
 
         internal virtual string Value { get { return string.Empty; } set { } }
 
@@ -279,7 +278,7 @@ namespace SimpleJSON
 
         public int Count { get { return m_List.Count; } }
 
-        public override JSONNode this[int aIndex]
+        public JSONNode this[int aIndex]
         {
             get { return aIndex >= 0 && aIndex < m_List.Count ? m_List[aIndex] : new JSONLazyCreator(this, null); }
         }

@@ -3,8 +3,7 @@ namespace UnityEngine
 {
     public enum SpriteMeshType
     {
-        FullRect = 0,
-        Tight = 1
+        FullRect = 0
     }
 
     public class Texture2D : Object

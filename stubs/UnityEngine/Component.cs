@@ -9,7 +9,7 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+        public string tag { get { return m_GameObject.tag; } }
 
         public T GetComponent<T>()
         {
@@ -36,7 +36,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            EngineHost.AddTimer(time, () => EngineHost.Call(this, methodName), this);
+            EngineHost.Schedule(time, () => EngineHost.Call(this, methodName), this);
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)

@@ -39,7 +39,7 @@ namespace UnityEngine
     {
     }
 
-    // Keeps its parameters; plays no clips. Animation events are named by the view ("events": trigger or
+    // Keeps its int parameters; plays no clips. Animation events are named by the view ("events": trigger or
     // state name -> method) and sent to the GameObject eventDelay seconds after the trigger. A key
     // "trigger,param=value" fires only while that int parameter holds the value (a transition condition).
     public class Animator : Behaviour
@@ -48,7 +48,6 @@ namespace UnityEngine
         public Dictionary<string, string> events;
         public float eventDelay = 0.5f;
         private Dictionary<string, int> mIntegers = new Dictionary<string, int>();
-        private Dictionary<string, bool> mBools = new Dictionary<string, bool>();
 
         public void SetTrigger(string name)
         {
@@ -57,7 +56,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            mBools[name] = value;
             if (value)
             {
                 RaiseEvent(name);
@@ -124,18 +122,15 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is drawn, so there is nothing to play.
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Pause()
         {
-            isPlaying = false;
         }
     }
 

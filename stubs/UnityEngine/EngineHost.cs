@@ -27,7 +27,7 @@ namespace UnityEngine
         private static string s_ResourcesRoot;
         private static string s_PlayerPrefsFile;
 
-        public static float FrameTime = 1f / 30;
+        public const float FrameTime = 1f / 30;
         public static Func<string, string, object[], object> AndroidBridge;
         public static Action<string> OpenURLHandler;
         public static bool QuitRequested;
@@ -106,11 +106,6 @@ namespace UnityEngine
             {
                 if (!mb.m_Started && mb.enabled && IsLive(mb))
                 {
-                    if (!mb.m_Awoken)
-                    {
-                        mb.m_Awoken = true;
-                        Call(mb, "Awake");
-                    }
                     mb.m_Started = true;
                     Call(mb, "Start");
                 }
@@ -143,7 +138,7 @@ namespace UnityEngine
 
         public static void Schedule(float delay, Action action, Object owner)
         {
-            AddTimer(delay, action, owner);
+            s_Timers.Add(new Timer { m_Due = s_Time + delay, m_Frame = s_Frame, m_Action = action, m_Owner = owner });
         }
 
         public static void KeyUp(KeyCode key)
@@ -163,11 +158,6 @@ namespace UnityEngine
         private static bool IsLive(MonoBehaviour mb)
         {
             return !mb.m_Destroyed && mb.gameObject.activeInHierarchy;
-        }
-
-        internal static void AddTimer(float delay, Action action, Object owner)
-        {
-            s_Timers.Add(new Timer { m_Due = s_Time + delay, m_Frame = s_Frame, m_Action = action, m_Owner = owner });
         }
 
         // Due timers scheduled in an earlier frame, earliest first; ones added meanwhile wait for the next frame.
@@ -203,7 +193,7 @@ namespace UnityEngine
                 return;
             }
             float delay = co.m_Routine.Current is WaitForSeconds w ? w.m_Seconds : 0;
-            AddTimer(delay, () => Step(co), co.m_Owner);
+            Schedule(delay, () => Step(co), co.m_Owner);
         }
 
         internal static void StopInactiveCoroutines()

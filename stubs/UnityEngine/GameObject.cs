@@ -147,11 +147,6 @@ namespace UnityEngine
             EngineHost.Deliver(this, methodName, null);
         }
 
-        public void SendMessage(string methodName, object value)
-        {
-            EngineHost.Deliver(this, methodName, value);
-        }
-
         public static GameObject Find(string name)
         {
             return EngineHost.FindPath(name, false);

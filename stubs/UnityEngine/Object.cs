@@ -101,11 +101,7 @@ namespace UnityEngine
 
         private static T Clone<T>(T original, Transform parent, bool place, Vector3 position) where T : Object
         {
-            GameObject srcRoot = original is Component oc ? oc.gameObject : original as GameObject;
-            if (srcRoot == null)
-            {
-                throw new ArgumentException("Instantiate: not a GameObject or Component: " + original);
-            }
+            GameObject srcRoot = original is Component oc ? oc.gameObject : (GameObject)(Object)original;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject root = CloneTree(srcRoot, map);
             foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
@@ -137,7 +133,6 @@ namespace UnityEngine
             GameObject go = new GameObject(src.m_Name, false);
             map[src] = go;
             go.tag = src.tag;
-            go.layer = src.layer;
             go.m_ActiveSelf = src.m_ActiveSelf;
             foreach (Component c in src.m_Components)
             {

@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
-        private static readonly string[] s_Namespaces = { "", "UnityEngine.", "UnityEngine.UI.", "UnityEngine.EventSystems." };
+        private static readonly string[] s_Namespaces = { "", "UnityEngine.", "UnityEngine.UI." };
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         public static Object Load(string path)
@@ -97,10 +97,6 @@ namespace UnityEngine
             {
                 go.tag = tag.GetString();
             }
-            if (e.TryGetProperty("layer", out JsonElement layer))
-            {
-                go.layer = layer.GetInt32();
-            }
             if (e.TryGetProperty("active", out JsonElement active))
             {
                 go.m_ActiveSelf = active.GetBoolean();
@@ -137,21 +133,14 @@ namespace UnityEngine
             {
                 return found;
             }
-            for (int attempt = 0; attempt < 2 && found == null; attempt++)
+            foreach (string ns in s_Namespaces)
             {
-                if (attempt == 1)
+                foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    Assembly.Load("Game");
-                }
-                foreach (string ns in s_Namespaces)
-                {
-                    foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+                    Type t = asm.GetType(ns + name);
+                    if (found == null && t != null && typeof(Component).IsAssignableFrom(t))
                     {
-                        Type t = asm.GetType(ns + name);
-                        if (found == null && t != null && typeof(Component).IsAssignableFrom(t))
-                        {
-                            found = t;
-                        }
+                        found = t;
                     }
                 }
             }
@@ -181,17 +170,9 @@ namespace UnityEngine
 
         private static object Convert(JsonElement v, Type t, GameObject root)
         {
-            if (v.ValueKind == JsonValueKind.Null)
-            {
-                return null;
-            }
             if (t == typeof(string))
             {
-                return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-            }
-            if (t.IsEnum)
-            {
-                return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString()) : Enum.ToObject(t, v.GetInt64());
+                return v.GetString();
             }
             if (t == typeof(bool))
             {
@@ -205,51 +186,27 @@ namespace UnityEngine
             {
                 return Reference(v.GetString(), t, root);
             }
-            if (v.ValueKind == JsonValueKind.Array && t.IsValueType)
+            if (t == typeof(Vector2))
             {
-                List<float> f = new List<float>();
-                foreach (JsonElement x in v.EnumerateArray())
-                {
-                    f.Add(x.GetSingle());
-                }
-                f.AddRange(new float[] { 0, 0, 0, 1 });
-                if (t == typeof(Vector2)) return new Vector2(f[0], f[1]);
-                if (t == typeof(Vector3)) return new Vector3(f[0], f[1], f[2]);
-                if (t == typeof(Vector4)) return new Vector4(f[0], f[1], f[2], f[3]);
-                if (t == typeof(Rect)) return new Rect(f[0], f[1], f[2], f[3]);
-                if (t == typeof(Color)) return new Color(f[0], f[1], f[2], v.GetArrayLength() > 3 ? f[3] : 1f);
+                return new Vector2(v[0].GetSingle(), v[1].GetSingle());
             }
-            if (v.ValueKind == JsonValueKind.Array)
+            if (t.IsArray)
             {
-                Type element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-                foreach (JsonElement x in v.EnumerateArray())
+                Array array = Array.CreateInstance(t.GetElementType(), v.GetArrayLength());
+                for (int i = 0; i < array.Length; i++)
                 {
-                    list.Add(Convert(x, element, root));
+                    array.SetValue(Convert(v[i], t.GetElementType(), root), i);
                 }
-                if (!t.IsArray)
-                {
-                    return list;
-                }
-                Array array = Array.CreateInstance(element, list.Count);
-                list.CopyTo(array, 0);
                 return array;
             }
-            if (v.ValueKind == JsonValueKind.Object)
+            if (typeof(IDictionary).IsAssignableFrom(t))
             {
-                object obj = Activator.CreateInstance(t, true);
+                IDictionary d = (IDictionary)Activator.CreateInstance(t);
                 foreach (JsonProperty p in v.EnumerateObject())
                 {
-                    if (obj is IDictionary d)
-                    {
-                        d[p.Name] = Convert(p.Value, t.GetGenericArguments()[1], root);
-                    }
-                    else
-                    {
-                        SetMember(obj, p.Name, p.Value, root);
-                    }
+                    d[p.Name] = Convert(p.Value, t.GetGenericArguments()[1], root);
                 }
-                return obj;
+                return d;
             }
             throw new InvalidDataException("Cannot convert " + v.GetRawText() + " to " + t.Name);
         }

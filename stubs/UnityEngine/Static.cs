@@ -62,7 +62,7 @@ namespace UnityEngine
     }
 
     // Calls go to EngineHost.AndroidBridge (the Player's native side).
-    public class AndroidJavaClass : IDisposable
+    public class AndroidJavaClass
     {
         private readonly string mClassName;
 
@@ -79,11 +79,7 @@ namespace UnityEngine
         public T CallStatic<T>(string methodName, params object[] args)
         {
             object result = EngineHost.AndroidBridge?.Invoke(mClassName, methodName, args);
-            return result == null ? default(T) : (T)Convert.ChangeType(result, typeof(T));
-        }
-
-        public void Dispose()
-        {
+            return result == null ? default(T) : (T)result;
         }
     }
 }

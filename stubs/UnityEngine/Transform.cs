@@ -38,7 +38,7 @@ namespace UnityEngine
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Vector3 localEulerAngles { get { return m_LocalEulerAngles; } set { m_LocalEulerAngles = value; } }
         public Vector3 position { get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); } }
-        public Quaternion rotation { get { return Quaternion.identity; } }
+        public Quaternion rotation { get { return new Quaternion(); } }
 
         internal virtual Vector3 GetLocalPosition()
         {
@@ -141,15 +141,14 @@ namespace UnityEngine
         private Vector2 m_AnchoredPosition;
         private Vector2 m_SizeDelta = new Vector2(100, 100);
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { Resize(value, m_AnchorMax, m_SizeDelta, m_AnchoredPosition); } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { Resize(m_AnchorMin, value, m_SizeDelta, m_AnchoredPosition); } }
+        public Vector2 anchorMin { set { Resize(value, m_AnchorMax, m_SizeDelta, m_AnchoredPosition); } }
+        public Vector2 anchorMax { set { Resize(m_AnchorMin, value, m_SizeDelta, m_AnchoredPosition); } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { Resize(m_AnchorMin, m_AnchorMax, value, m_AnchoredPosition); } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 
         public Vector3 anchoredPosition3D
         {
-            get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); }
             set
             {
                 m_AnchoredPosition = value;

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.UI controls): Button, InputField, Dropdown; they hold their values.
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -29,19 +28,9 @@ namespace UnityEngine.UI
 
     public class Dropdown : UIBehaviour
     {
-        [Serializable]
         public class OptionData
         {
             public string text;
-
-            public OptionData()
-            {
-            }
-
-            public OptionData(string text)
-            {
-                this.text = text;
-            }
         }
 
         public List<OptionData> options = new List<OptionData>();

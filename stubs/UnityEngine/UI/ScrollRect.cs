@@ -8,7 +8,6 @@ namespace UnityEngine.UI
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true;
-        public bool vertical = true;
         private Vector2 mVelocity;
         private bool mDragging;
         private Vector2 mPointerStart;
@@ -96,10 +95,6 @@ namespace UnityEngine.UI
             if (!horizontal)
             {
                 position.x = old.x;
-            }
-            if (!vertical)
-            {
-                position.y = old.y;
             }
             content.anchoredPosition = position;
             if (Time.deltaTime > 0)
