@@ -111,8 +111,8 @@ public class RuleTests
     }
 
     [Theory]
-    [InlineData("act", "atc")]   // jobs.md §D.3
-    [InlineData("tone", "eotn")] // jobs.md §D.3: first pass prepends
+    [InlineData("act", "atc")]
+    [InlineData("tone", "eotn")] // first pass prepends
     [InlineData("bat", "abt")]   // second pass prepends
     public void RearrangeLettersReordersByLetterParity(string letters, string shown)
     {

@@ -8,15 +8,15 @@ namespace SimpleJSON
 {
     public static class JSON
     {
-        public static JSONNode Parse(string aJSON)
+        public static JSONNode Parse(string text)
         {
-            return JSONNode.Parse(aJSON);
+            return JSONNode.Parse(text);
         }
     }
 
     public abstract class JSONNode
     {
-        public virtual JSONNode this[string aKey] { get { return null; } }
+        public virtual JSONNode this[string key] { get { return null; } }
 
         internal virtual string Value { get { return string.Empty; } set { } }
 
@@ -46,13 +46,13 @@ namespace SimpleJSON
         public virtual JSONArray AsArray { get { return this as JSONArray; } }
         public virtual JSONObject AsObject { get { return this as JSONObject; } }
 
-        public virtual void Add(string aKey, JSONNode aItem)
+        public virtual void Add(string key, JSONNode item)
         {
         }
 
-        internal virtual void WriteTo(StringBuilder aSB)
+        internal virtual void WriteTo(StringBuilder sb)
         {
-            aSB.Append(Value);
+            sb.Append(Value);
         }
 
         public override string ToString()
@@ -64,7 +64,7 @@ namespace SimpleJSON
 
         private static bool IsNull(object o)
         {
-            return o == null || o is JSONNull || o is JSONLazyCreator;
+            return o == null || o is NullNode || o is MissingNode;
         }
 
         public static bool operator ==(JSONNode a, object b)
@@ -89,7 +89,7 @@ namespace SimpleJSON
 
         public static implicit operator JSONNode(string s)
         {
-            return s == null ? new JSONNull() : new JSONString(s);
+            return s == null ? new NullNode() : new StringNode(s);
         }
 
         public static implicit operator string(JSONNode d)
@@ -105,34 +105,34 @@ namespace SimpleJSON
         private const string Plain = "\"\\\n\r\t\b\f";
         private const string Escaped = "\"\\nrtbf";
 
-        internal static void WriteString(StringBuilder aSB, string s)
+        internal static void WriteString(StringBuilder sb, string s)
         {
-            aSB.Append('"');
+            sb.Append('"');
             foreach (char c in s)
             {
                 int k = Plain.IndexOf(c);
                 if (k >= 0)
                 {
-                    aSB.Append('\\').Append(Escaped[k]);
+                    sb.Append('\\').Append(Escaped[k]);
                 }
                 else if (c < ' ')
                 {
-                    aSB.Append("\\u").Append(((int)c).ToString("X4"));
+                    sb.Append("\\u").Append(((int)c).ToString("X4"));
                 }
                 else
                 {
-                    aSB.Append(c);
+                    sb.Append(c);
                 }
             }
-            aSB.Append('"');
+            sb.Append('"');
         }
 
         // Parser: a plain recursive descent over the text.
-        public static JSONNode Parse(string aJSON)
+        public static JSONNode Parse(string text)
         {
             int i = 0;
-            JSONNode node = ParseValue(aJSON, ref i);
-            if (Peek(aJSON, ref i) != '\0')
+            JSONNode node = ParseValue(text, ref i);
+            if (Peek(text, ref i) != '\0')
             {
                 throw new FormatException("JSON: unexpected text at " + i);
             }
@@ -164,7 +164,7 @@ namespace SimpleJSON
             char c = Next(s, ref i, null);
             if (c == '"')
             {
-                return new JSONString(ReadString(s, ref i));
+                return new StringNode(ReadString(s, ref i));
             }
             if (c == '{' || c == '[')
             {
@@ -198,17 +198,17 @@ namespace SimpleJSON
             double d;
             if (token == "true" || token == "false")
             {
-                return new JSONBool(token == "true");
+                return new BoolNode(token == "true");
             }
             if (token == "null")
             {
-                return new JSONNull();
+                return new NullNode();
             }
             if (!double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
             {
                 throw new FormatException("JSON: bad token '" + token + "' at " + start);
             }
-            return new JSONNumber(d);
+            return new NumberNode(d);
         }
 
         // Reads a string body; the opening quote is already consumed.
@@ -239,173 +239,174 @@ namespace SimpleJSON
 
     public class JSONObject : JSONNode
     {
-        private OrderedDictionary<string, JSONNode> m_Dict = new OrderedDictionary<string, JSONNode>();
+        private OrderedDictionary<string, JSONNode> entries = new OrderedDictionary<string, JSONNode>();
 
-        public override JSONNode this[string aKey]
+        public override JSONNode this[string key]
         {
             get
             {
                 JSONNode v;
-                return m_Dict.TryGetValue(aKey, out v) ? v : new JSONLazyCreator(this, aKey);
+                return entries.TryGetValue(key, out v) ? v : new MissingNode(this, key);
             }
         }
 
-        public override void Add(string aKey, JSONNode aItem)
+        public override void Add(string key, JSONNode item)
         {
-            m_Dict[aKey] = aItem;
+            entries[key] = item;
         }
 
-        internal override void WriteTo(StringBuilder aSB)
+        internal override void WriteTo(StringBuilder sb)
         {
-            aSB.Append('{');
-            foreach (KeyValuePair<string, JSONNode> kv in m_Dict)
+            sb.Append('{');
+            foreach (KeyValuePair<string, JSONNode> kv in entries)
             {
-                if (aSB[aSB.Length - 1] != '{')
+                if (sb[sb.Length - 1] != '{')
                 {
-                    aSB.Append(',');
+                    sb.Append(',');
                 }
-                WriteString(aSB, kv.Key);
-                aSB.Append(':');
-                kv.Value.WriteTo(aSB);
+                WriteString(sb, kv.Key);
+                sb.Append(':');
+                kv.Value.WriteTo(sb);
             }
-            aSB.Append('}');
+            sb.Append('}');
         }
     }
 
     public class JSONArray : JSONNode
     {
-        private List<JSONNode> m_List = new List<JSONNode>();
+        private List<JSONNode> items = new List<JSONNode>();
 
-        public int Count { get { return m_List.Count; } }
+        public int Count { get { return items.Count; } }
 
-        public JSONNode this[int aIndex]
+        public JSONNode this[int index]
         {
-            get { return aIndex >= 0 && aIndex < m_List.Count ? m_List[aIndex] : new JSONLazyCreator(this, null); }
+            get { return index >= 0 && index < items.Count ? items[index] : new MissingNode(this, null); }
         }
 
         // The key is ignored: an array appends.
-        public override void Add(string aKey, JSONNode aItem)
+        public override void Add(string key, JSONNode item)
         {
-            m_List.Add(aItem);
+            items.Add(item);
         }
 
-        internal override void WriteTo(StringBuilder aSB)
+        internal override void WriteTo(StringBuilder sb)
         {
-            aSB.Append('[');
-            for (int i = 0; i < m_List.Count; i++)
+            sb.Append('[');
+            for (int i = 0; i < items.Count; i++)
             {
                 if (i > 0)
                 {
-                    aSB.Append(',');
+                    sb.Append(',');
                 }
-                m_List[i].WriteTo(aSB);
+                items[i].WriteTo(sb);
             }
-            aSB.Append(']');
+            sb.Append(']');
         }
     }
 
-    internal class JSONString : JSONNode
+    internal class StringNode : JSONNode
     {
-        private string m_Data;
+        private string data;
 
-        public JSONString(string aData)
+        public StringNode(string data)
         {
-            m_Data = aData;
+            this.data = data;
         }
 
-        internal override string Value { get { return m_Data; } set { m_Data = value; } }
+        internal override string Value { get { return data; } set { data = value; } }
 
         public override bool Equals(object obj)
         {
             if (obj is string)
             {
-                return m_Data == (string)obj;
+                return data == (string)obj;
             }
-            return obj is JSONString other && m_Data == other.m_Data;
+            return obj is StringNode other && data == other.data;
         }
 
         public override int GetHashCode()
         {
-            return m_Data.GetHashCode();
+            return data.GetHashCode();
         }
 
-        internal override void WriteTo(StringBuilder aSB)
+        internal override void WriteTo(StringBuilder sb)
         {
-            WriteString(aSB, m_Data);
+            WriteString(sb, data);
         }
     }
 
-    internal class JSONNumber : JSONNode
+    internal class NumberNode : JSONNode
     {
-        private double m_Data;
+        private double data;
 
-        public JSONNumber(double aData)
+        public NumberNode(double data)
         {
-            m_Data = aData;
+            this.data = data;
         }
 
-        internal override string Value { get { return m_Data.ToString(CultureInfo.InvariantCulture); } }
+        internal override string Value { get { return data.ToString(CultureInfo.InvariantCulture); } }
 
-        internal override double Number { get { return m_Data; } set { m_Data = value; } }
+        internal override double Number { get { return data; } set { data = value; } }
     }
 
-    internal class JSONBool : JSONNode
+    internal class BoolNode : JSONNode
     {
-        private bool m_Data;
+        private bool data;
 
-        public JSONBool(bool aData)
+        public BoolNode(bool data)
         {
-            m_Data = aData;
+            this.data = data;
         }
 
-        internal override string Value { get { return m_Data ? "true" : "false"; } }
+        internal override string Value { get { return data ? "true" : "false"; } }
 
-        public override bool AsBool { get { return m_Data; } set { m_Data = value; } }
+        public override bool AsBool { get { return data; } set { data = value; } }
     }
 
-    internal class JSONNull : JSONNode
+    internal class NullNode : JSONNode
     {
         internal override string Value { get { return "null"; } }
     }
 
-    // A missing key or index: it reads as null/0/false/empty, and writing or reading a typed
-    // value through it inserts that value into the parent (by key, or appended to an array).
-    internal class JSONLazyCreator : JSONNode
+    // Stands for a key or index that is not there. Read plainly it is null, 0, false or empty.
+    // The first typed read or write through it stores that value in the parent it came from
+    // (under its key; an array appends it), so the save tree gains the entry.
+    internal class MissingNode : JSONNode
     {
-        private JSONNode m_Node;
-        private string m_Key;
+        private JSONNode parent;
+        private readonly string key;
 
-        public JSONLazyCreator(JSONNode aNode, string aKey)
+        public MissingNode(JSONNode parent, string key)
         {
-            m_Node = aNode;
-            m_Key = aKey;
+            this.parent = parent;
+            this.key = key;
         }
 
-        private T Set<T>(T aVal) where T : JSONNode
+        private T Store<T>(T node) where T : JSONNode
         {
-            if (!ReferenceEquals(m_Node, null))
+            if (!(parent is null))
             {
-                m_Node.Add(m_Key, aVal);
-                m_Node = null;
+                parent.Add(key, node);
+                parent = null;
             }
-            return aVal;
+            return node;
         }
 
         public override int AsInt
         {
-            get { Set(new JSONNumber(0)); return 0; }
-            set { Set(new JSONNumber(value)); }
+            get { return Store(new NumberNode(0)).AsInt; }
+            set { Store(new NumberNode(value)); }
         }
 
-        public override float AsFloat { get { Set(new JSONNumber(0)); return 0f; } }
+        public override float AsFloat { get { return Store(new NumberNode(0)).AsFloat; } }
 
         public override bool AsBool
         {
-            get { Set(new JSONBool(false)); return false; }
-            set { Set(new JSONBool(value)); }
+            get { return Store(new BoolNode(false)).AsBool; }
+            set { Store(new BoolNode(value)); }
         }
 
-        public override JSONArray AsArray { get { return Set(new JSONArray()); } }
-        public override JSONObject AsObject { get { return Set(new JSONObject()); } }
+        public override JSONArray AsArray { get { return Store(new JSONArray()); } }
+        public override JSONObject AsObject { get { return Store(new JSONObject()); } }
     }
 }

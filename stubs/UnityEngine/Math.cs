@@ -41,11 +41,10 @@ namespace UnityEngine
         public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
-        // Approximate, as in Unity.
+        // Equal within a small tolerance, so positions that went through float math still match.
         public static bool operator ==(Vector2 a, Vector2 b)
         {
-            float dx = a.x - b.x, dy = a.y - b.y;
-            return dx * dx + dy * dy < 9.99999944E-11f;
+            return Math.Abs(a.x - b.x) < 1e-4f && Math.Abs(a.y - b.y) < 1e-4f;
         }
 
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -225,51 +224,29 @@ namespace UnityEngine
 
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+            float scale = Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b)));
+            return Math.Abs(a - b) <= 1e-5f * scale;
         }
     }
 
-    // Seeded xorshift128, seeded as Unity does (InitState).
+    // A seeded generator on System.Random: the same seed gives the same sequence.
     public static class Random
     {
-        private static uint sX, sY, sZ, sW;
-
-        static Random()
-        {
-            InitState(Environment.TickCount);
-        }
+        private static System.Random generator = new System.Random();
 
         public static void InitState(int seed)
         {
-            sX = (uint)seed;
-            sY = sX * 1812433253u + 1u;
-            sZ = sY * 1812433253u + 1u;
-            sW = sZ * 1812433253u + 1u;
+            generator = new System.Random(seed);
         }
 
-        private static uint Next()
-        {
-            uint t = sX ^ (sX << 11);
-            sX = sY;
-            sY = sZ;
-            sZ = sW;
-            sW = sW ^ (sW >> 19) ^ t ^ (t >> 8);
-            return sW;
-        }
-
-        // In [0, 1], both ends included.
-        public static float value { get { return (Next() & 0x7FFFFFu) / (float)0x7FFFFF; } }
+        public static float value { get { return (float)generator.NextDouble(); } }
 
         public static float Range(float min, float max) { return min + (max - min) * value; }
 
         // max excluded (returns min when max <= min).
         public static int Range(int min, int max)
         {
-            if (max <= min)
-            {
-                return min;
-            }
-            return min + (int)(Next() % (uint)(max - min));
+            return max <= min ? min : generator.Next(min, max);
         }
     }
 }
