@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -142,12 +143,10 @@ public class CrosswordTests
         Assert.Equal(2, Cells().Split('?').Length - 1);
     }
 
+    /// <summary>The encouragement word that flashed by during the drag, as the player printed it; empty for none.</summary>
     private static string Motivate(string drag)
     {
-        Text word = Crossword().Find("reward_word").GetComponent<Text>();
-        word.text = string.Empty;
-        Run(drag);
-        return word.text;
+        return Regex.Match(Run(drag), "shown: reward_word \"(.*)\"").Groups[1].Value;
     }
 
     [Fact]

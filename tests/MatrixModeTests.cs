@@ -26,18 +26,15 @@ public class MatrixModeTests
         return Enumerable.Range(0, 30).Select(i => Letter(i / 5, i % 5)).ToArray();
     }
 
-    /// <summary>Drags through the letters at these (row, col) cells, row 0 at the bottom.</summary>
+    /// <summary>Drags through the letters that `show` places at these (row, col), row 0 at the bottom.</summary>
     private static string Drag(params (int, int)[] cells)
     {
+        string[] shown = Commands.Show().Split('\n');
         return Run("drag " + string.Join(" ", cells.Select(c =>
         {
-            GameObject letter = Letter(c.Item1, c.Item2);
-            int n = 1;
-            while (Commands.Find(letter.name + "#" + n) != letter)
-            {
-                n++;
-            }
-            return letter.name + "#" + n;
+            int at = Array.FindIndex(shown, line => line.EndsWith(" (" + c.Item1 + "," + c.Item2 + ")"));
+            string name = shown[at].Trim().Split(' ')[0];
+            return name + "#" + shown.Take(at + 1).Count(line => line.Trim().Split(' ')[0] == name);
         })));
     }
 

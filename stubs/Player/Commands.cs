@@ -22,6 +22,9 @@ public static class Commands
 
     private static bool sQuit;
 
+    /// <summary>Each text seen on the screen during the current command, with the last words it showed.</summary>
+    private static readonly Dictionary<Text, string> sSeenTexts = new Dictionary<Text, string>();
+
     /// <summary>True after `quit` or Application.Quit.</summary>
     public static bool Finished
     {
@@ -33,6 +36,8 @@ public static class Commands
     {
         string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         string rest = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : string.Empty;
+        List<Text> before = ShownTexts();
+        sSeenTexts.Clear();
         switch (words.Length > 0 ? words[0] : string.Empty)
         {
             case "":
@@ -72,6 +77,15 @@ public static class Commands
             default:
                 NativeSide.Print("unknown command: " + words[0] + " (show, click, drag, type, key escape, wait, host, quit)");
                 break;
+        }
+        // What flashed by: texts that appeared and hid again while the command ran.
+        List<Text> after = ShownTexts();
+        foreach (KeyValuePair<Text, string> seen in sSeenTexts)
+        {
+            if (!before.Contains(seen.Key) && !after.Contains(seen.Key))
+            {
+                NativeSide.Print("shown: " + seen.Key.name + " \"" + seen.Value.Replace("\n", "\\n") + "\"");
+            }
         }
         return NativeSide.TakeLog();
     }
@@ -137,6 +151,45 @@ public static class Commands
         return layers;
     }
 
+    /// <summary>Called every frame (see ScreenWatch): notes the texts the screen shows.</summary>
+    public static void NoteShownTexts()
+    {
+        foreach (Text text in ShownTexts())
+        {
+            sSeenTexts[text] = text.text;
+        }
+    }
+
+    /// <summary>The active Texts with words in them, in the shown layers.</summary>
+    private static List<Text> ShownTexts()
+    {
+        List<Text> texts = new List<Text>();
+        if (GameScene.Layers != null)
+        {
+            foreach (Transform layer in ShownLayers())
+            {
+                AddShownTexts(layer, texts);
+            }
+        }
+        return texts;
+    }
+
+    private static void AddShownTexts(Transform tr, List<Text> texts)
+    {
+        Text text = tr.GetComponent<Text>();
+        if (text != null && !string.IsNullOrEmpty(text.text))
+        {
+            texts.Add(text);
+        }
+        for (int i = 0; i < tr.childCount; i++)
+        {
+            if (tr.GetChild(i).gameObject.activeSelf)
+            {
+                AddShownTexts(tr.GetChild(i), texts);
+            }
+        }
+    }
+
     /// <summary>The layer stack and every active object of the shown layers, in the order click counts NAME#N.</summary>
     public static string Show()
     {
@@ -151,6 +204,12 @@ public static class Commands
     private static void Describe(Transform tr, int depth, StringBuilder sb)
     {
         sb.Append(' ', depth * 2).Append(tr.name);
+        MatrixLetter letter = tr.GetComponent<MatrixLetter>();
+        LetterCell cell = tr.GetComponent<LetterCell>();
+        if (letter != null || cell != null)
+        {
+            sb.Append(" (").Append(letter != null ? letter.row : cell.row).Append(',').Append(letter != null ? letter.col : cell.col).Append(')');
+        }
         Text text = tr.GetComponent<Text>();
         if (text != null)
         {

@@ -29,6 +29,7 @@ public static class GameScene
         cameraGo.tag = "MainCamera";
         Camera camera = cameraGo.AddComponent<Camera>();
         NativeSide.Hook(cameraGo);
+        cameraGo.AddComponent<ScreenWatch>();
 
         GameObject canvasGo = new GameObject("Canvas");
         canvasGo.SetActive(false);
@@ -82,5 +83,14 @@ public static class GameScene
 
         Commands.Settle();
         return Main;
+    }
+}
+
+/// <summary>The player's eye on the screen: each frame it notes the texts shown, for what flashes by.</summary>
+public class ScreenWatch : MonoBehaviour
+{
+    private void Update()
+    {
+        Commands.NoteShownTexts();
     }
 }
