@@ -84,7 +84,7 @@ public static class Commands
         {
             if (!before.Contains(seen.Key) && !after.Contains(seen.Key))
             {
-                NativeSide.Print("shown: " + seen.Key.name + " \"" + seen.Value.Replace("\n", "\\n") + "\"");
+                NativeSide.Print("shown: " + seen.Key.name + " " + Quoted(seen.Value));
             }
         }
         return NativeSide.TakeLog();
@@ -164,12 +164,9 @@ public static class Commands
     private static List<Text> ShownTexts()
     {
         List<Text> texts = new List<Text>();
-        if (GameScene.Layers != null)
+        foreach (Transform layer in ShownLayers())
         {
-            foreach (Transform layer in ShownLayers())
-            {
-                AddShownTexts(layer, texts);
-            }
+            AddShownTexts(layer, texts);
         }
         return texts;
     }
@@ -213,7 +210,7 @@ public static class Commands
         Text text = tr.GetComponent<Text>();
         if (text != null)
         {
-            sb.Append(" \"").Append((text.text ?? string.Empty).Replace("\n", "\\n")).Append('"');
+            sb.Append(' ').Append(Quoted(text.text ?? string.Empty));
         }
         InputField input = tr.GetComponent<InputField>();
         if (input != null)
@@ -242,6 +239,11 @@ public static class Commands
                 Describe(tr.GetChild(i), depth + 1, sb);
             }
         }
+    }
+
+    private static string Quoted(string text)
+    {
+        return "\"" + text.Replace("\n", "\\n") + "\"";
     }
 
     /// <summary>

@@ -85,12 +85,3 @@ public static class GameScene
         return Main;
     }
 }
-
-/// <summary>The player's eye on the screen: each frame it notes the texts shown, for what flashes by.</summary>
-public class ScreenWatch : MonoBehaviour
-{
-    private void Update()
-    {
-        Commands.NoteShownTexts();
-    }
-}
