@@ -158,6 +158,7 @@ public class AdManager : MonoBehaviour
     public static void ShowRewardVedio(int entrance, int levelId)
     {
         AppUtils.SendHostMessage(4304, entrance, levelId);
+        RewardVedioReady = false;
     }
 
 

@@ -236,6 +236,7 @@ public class CrosswordMain : LayerMain {
 		}
 		AddCoin(1, playSound);
 		if (lastCoin && mShouldCallOnPuzzleCompleted) {
+			mShouldCallOnPuzzleCompleted = false;
 			OnPuzzleCompleted();
 		}
 	}

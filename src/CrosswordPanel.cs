@@ -417,7 +417,7 @@ public class CrosswordPanel : MonoBehaviour
                 // In that case OnPuzzleCompleted is skipped below and completion is left to that
                 // handler.
                 m_CrosswordMain.OnSpecialWord(word, letterPosition, letterPositionCoin, mLetterCount[(int)LetterState.Visible] == mLetterTotalCount);
-                isSpecialWord = true;
+                isSpecialWord = isUserInput;
             }
 
             // 记住这个已经选择过的词 last_level_selected_words （打点处理）
@@ -522,9 +522,9 @@ public class CrosswordPanel : MonoBehaviour
         for (int i = 0; i < 2; ++i)
         {
             /* 先尝试提示普通词的字母，再尝试提示特殊词的字母 */
-            for (int j = 0; j < 8 && !hintSuccess; ++j)
+            for (int j = 0; j < maxLetterWordCount && !hintSuccess; ++j)
             {
-                /* 每个词尝试 8 个字母，否则当前词已经全部展示了，尝试下一个词 */
+                /* 每个词尝试它的每个字母，否则当前词已经全部展示了，尝试下一个词 */
                 for (int k = 0; k < mWords.Count && !hintSuccess; ++k)
                 {
                     /* 随机挑选一个词 */

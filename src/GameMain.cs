@@ -367,10 +367,10 @@ public class GameMain : LayerManager
     }
 
     /// <summary>
-    /// Unity has no Destroy message, so this is not called by the engine, and the listener stays
-    /// registered unless something calls it.
+    /// Called by the engine when the Game scene is unloaded, so the static ad listener does not
+    /// keep this object.
     /// </summary>
-    void Destroy()
+    void OnDestroy()
     {
         AdManager.RemoveADUpdateListener(OnAdUpdate);
     }

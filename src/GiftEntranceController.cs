@@ -570,12 +570,16 @@ public class GiftEntranceController : MonoBehaviour, OnGiftEntranceUpdateListene
 		mPromotionalGiftDialogCloseListener.Add (deleg);
 	}
 
-	public void RemovePromotionalDialogCloseListener(OnPromotionalGiftDialogClose deleg) {
+	public static void RemovePromotionalDialogCloseListener(OnPromotionalGiftDialogClose deleg) {
 		mPromotionalGiftDialogCloseListener.Remove (deleg);
 	}
 
 	public void AddOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow deleg) {
 		mPromotionalGiftDialogNotShowListener.Add (deleg);
+	}
+
+	public static void RemoveOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow deleg) {
+		mPromotionalGiftDialogNotShowListener.Remove (deleg);
 	}
 
 	void OnDestroy()

@@ -125,7 +125,9 @@ public class HomeMain : LayerMain
 
         // 促销礼包按钮
         m_GiftEntrance.GetComponent<GiftEntranceController>().OnShow();
-        // Listeners are added on every OnShow, so each showing adds another registration.
+        // Listeners are added on every OnShow, so the last showing's registration is removed first.
+        GiftEntranceController.RemovePromotionalDialogCloseListener(OnPromotionalGiftDialogClose);
+        GiftEntranceController.RemoveOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow);
         m_GiftEntrance.GetComponent<GiftEntranceController>().AddPromotionalDialogCloseListener(OnPromotionalGiftDialogClose);
         m_GiftEntrance.GetComponent<GiftEntranceController>().AddOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow);
 
@@ -185,13 +187,15 @@ public class HomeMain : LayerMain
     {
         AdManager.RemoveADUpdateListener(OnADUpdate);
         BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
+        GiftEntranceController.RemovePromotionalDialogCloseListener(OnPromotionalGiftDialogClose);
+        GiftEntranceController.RemoveOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow);
     }
 
     private void OnPromotionalGiftDialogClose()
     {
         // Skips the reward if it was already claimed today, already shown this session, or the
         // home object is inactive.
-        if (!CheckGetLoginReward() && !mHasShowLoginRewardDialog && GameObject.Find("Home").activeSelf)
+        if (!CheckGetLoginReward() && !mHasShowLoginRewardDialog && gameObject.activeSelf)
         {
             LoginRewardDialog.ShowLoginRewardDialog(m_GameMain, true);
             mHasShowLoginRewardDialog = true;
@@ -200,7 +204,7 @@ public class HomeMain : LayerMain
 
     private void OnPromotionalGiftDialogNotShow()
     {
-        if (!CheckGetLoginReward() && !mHasShowLoginRewardDialog && GameObject.Find("Home").activeSelf)
+        if (!CheckGetLoginReward() && !mHasShowLoginRewardDialog && gameObject.activeSelf)
         {
             LoginRewardDialog.ShowLoginRewardDialog(m_GameMain, false);
             mHasShowLoginRewardDialog = true;

@@ -404,6 +404,7 @@ public class Keyboard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         // A drag started within the next second clears this flag, so the delayed hide does not
         // remove the new word.
         mToHideCurrentWord = true;      // 将要销毁单词
+        CancelInvoke("HideCurrentWord");
         Invoke("HideCurrentWord", 1);
     }
 

@@ -217,6 +217,11 @@ public class CrosswordTests
         Run("click collect", "wait 3");
         Assert.Equal(147, Data.GetInt("coins"));
         Assert.Equal("TopLevels", Top());
+
+        // The next level's redeemed coins land without completing it.
+        Run("click Chapter 2/chapter", "click level 1/play_button", "click pause", "click settings", "click arrow_key",
+            "click support", "host SupportDialog OnRedeemCodeChecked 4113|1|0|coin/3", "click button_positive", "wait 3");
+        Assert.Equal(("Crossword", 150), (Top(), Data.GetInt("coins")));
     }
 
     [Fact]

@@ -152,5 +152,12 @@ public class OfferTests
         Restart();
         GameScene.Build();
         Assert.NotEqual("PromotionalGiftDialog", Top());
+
+        // Tapping play under the day's offer leaves the login reward for the home screen.
+        GameData.GetInstance().SetString(KeyDef.GD_LAST_PROMOTIONAL_GIFT_DIALOG_SHOW_TIME, string.Empty);
+        Restart();
+        GameScene.Build();
+        Assert.DoesNotContain("error", Run("click play"));
+        Assert.Equal("Crossword", Top());
     }
 }

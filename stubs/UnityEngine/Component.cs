@@ -36,7 +36,12 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            EngineHost.Schedule(time, () => EngineHost.Call(this, methodName), this);
+            EngineHost.Schedule(time, () => EngineHost.Call(this, methodName), this, methodName);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            EngineHost.Cancel(this, methodName);
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)

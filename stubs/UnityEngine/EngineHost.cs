@@ -14,6 +14,7 @@ namespace UnityEngine
             public long m_Frame;
             public Action m_Action;
             public Object m_Owner;
+            public string m_Name;
         }
 
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();
@@ -136,9 +137,14 @@ namespace UnityEngine
             }
         }
 
-        public static void Schedule(float delay, Action action, Object owner)
+        public static void Schedule(float delay, Action action, Object owner, string name = null)
         {
-            s_Timers.Add(new Timer { m_Due = s_Time + delay, m_Frame = s_Frame, m_Action = action, m_Owner = owner });
+            s_Timers.Add(new Timer { m_Due = s_Time + delay, m_Frame = s_Frame, m_Action = action, m_Owner = owner, m_Name = name });
+        }
+
+        public static void Cancel(Object owner, string name)
+        {
+            s_Timers.RemoveAll(t => ReferenceEquals(t.m_Owner, owner) && t.m_Name == name);
         }
 
         public static void KeyUp(KeyCode key)
