@@ -116,7 +116,7 @@ public class DailyChallengeChestsController : MonoBehaviour
     {
         mGameData = GameData.GetInstance();
         int starsNum = mGameData.GetInt("daily_challenge_stars_num", 0);
-        int progress = StarsNumToProgress(starsNum+starsAdd); 
+        int progress = StarsNumToProgress(Mathf.Min(starsNum+starsAdd, CHESTS_OPEN_SCORE_THREE)); 
         SetProgress(progress);
         // Nine stars fill the bar, so the stored count wraps; adding 2 to 8 stores 1 while the bar
         // still animates to the full 100.
@@ -143,6 +143,7 @@ public class DailyChallengeChestsController : MonoBehaviour
         if (m_MaskProgressBar.m_Progress >= CHESTS_OPEN_PROGRESS_THREE)
         {
             m_MaskProgressBar.SetProgress(0);
+            fromProgress = 0;
         }
         if (m_MaskProgressBar.m_Progress>toProgress)
         {

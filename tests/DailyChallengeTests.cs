@@ -143,6 +143,16 @@ public class DailyChallengeTests
         }
         Assert.Equal(0, gd.GetInt("daily_challenge_stars_num"));
         Assert.True(Shown("chest3/light1"));
+
+        // From the full bar, 3 stars open the first chest again; 8 + 2 stars fill the bar, keep one.
+        DailyChallengeChestsController chests = Commands.Find("chests").GetComponent<DailyChallengeChestsController>();
+        foreach ((int add, int total) in new[] { (3, 295), (5, 345), (2, 470) })
+        {
+            chests.AddStars(add);
+            Run("wait 10");
+            Assert.Equal(total, gd.GetInt("coins"));
+        }
+        Assert.Equal(1, gd.GetInt("daily_challenge_stars_num"));
     }
 
     [Fact]
