@@ -17,7 +17,7 @@ public class DailyChallengeMain : LayerMain
     public void Start()
     {
         // Registers for purchase updates so the coin label refreshes after a purchase; the
-        // listener is removed only in Destroy.
+        // listener is removed only in OnDestroy.
         BillingManager.AddPurchaseUpdateListener( OnPurchaseUpdate );
         m_ChallengeCalendar.Start ();
         // Start runs before Init on the calendar; OnShow calls Start again each time the screen
@@ -120,12 +120,10 @@ public class DailyChallengeMain : LayerMain
             case MsgCode.MSG_DAILY_CHALLENGE_GUIDE_MAIN:
                 {
                     Dialog dialog = GeneralDialog.ShowGeneralDialog( "GuideDailyChallenge3", m_GameMain );
-                    // The listener is set before the null check, so a null dialog would throw here
-                    // rather than be skipped.
-                    dialog.listener = OnGuideDailyChallenge;
 
                     if ( null != dialog )
                     {
+                        dialog.listener = OnGuideDailyChallenge;
                         GameObject go = SceneUtil.FindChild( gameObject, "start" );
                         RectTransform rt = go.GetComponent<RectTransform>();
                         dialog.AddMaskAround( rt, Vector2.zero );
@@ -159,7 +157,7 @@ public class DailyChallengeMain : LayerMain
         }
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         BillingManager.RemovePurchaseUpdateListener( OnPurchaseUpdate );
     }

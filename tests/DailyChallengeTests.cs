@@ -69,6 +69,8 @@ public class DailyChallengeTests
         GameData.GetInstance().SetBool("daily_challenge_guide_finish", true);
         Run("click daily_challenge");
         Assert.Equal("DailyChallenge", Top());
+        GameObject calendar = Commands.Find("DailyChallenge");
+        Text calendarCoins = Commands.Find("DailyChallenge/coin_text").GetComponent<Text>();
         Assert.Equal(MonthName(sToday), TextOf("month"));
         Assert.Equal("" + sToday.Day, Commands.Find("bg_today").transform.parent.Find("number").GetComponent<Text>().text);
         Assert.Equal("0", TextOf("total_point"));
@@ -86,6 +88,22 @@ public class DailyChallengeTests
         Run("click start");
         Assert.Equal("DailyChallengeTargetScore", Top());
         Assert.Equal(MonthName(sToday).Substring(0, 3) + " 1", TextOf("date_text"));
+
+        // Once the calendar screen is destroyed, a purchase no longer updates it.
+        string coins = calendarCoins.text;
+        Run("click ok");
+        UnityEngine.Object.Destroy(calendar);
+        NativeSide.PurchasesPaid = true;
+        try
+        {
+            Run("click coin_add", "click coins_500/buy");
+        }
+        finally
+        {
+            NativeSide.PurchasesPaid = false;
+        }
+        Assert.NotEqual(coins, TextOf("Shop/coin_text"));
+        Assert.Equal(coins, calendarCoins.text);
     }
 
     [Fact]
