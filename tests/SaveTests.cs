@@ -151,7 +151,7 @@ public class SaveTests
         Random.InitState(11);
         Dictionary<RewardPropUtil.REWARD_PROP, int> withTime = new Dictionary<RewardPropUtil.REWARD_PROP, int>();
         Dictionary<RewardPropUtil.REWARD_PROP, int> withoutTime = new Dictionary<RewardPropUtil.REWARD_PROP, int>();
-        const int N = 9900;
+        const int N = 10000;
         for (int i = 0; i < N; i++)
         {
             RewardPropUtil.REWARD_PROP p = RewardPropUtil.GetRewardRandom(false);
