@@ -192,7 +192,7 @@ public class ChallengeCalendar : MonoBehaviour
             SceneUtil.FindChildTransform(day, "bg_today").gameObject
                 .SetActive(isCurrentMonth && currentChooseDayHash == dayHash && showNumber); //判断的时候必须判断chosen
             SceneUtil.FindChildTransform(day, "bg_before").gameObject
-                .SetActive(dayHash <= mTodayHash && isCurrentMonth && !challengeFinished);
+                .SetActive(dayHash <= mTodayHash && isCurrentMonth && !challengeFinished && showNumber);
             SceneUtil.FindChildTransform(day, "star").gameObject.SetActive(challengeFinished);
             if (dayHash == mTodayHash)
             {
@@ -289,7 +289,7 @@ public class ChallengeCalendar : MonoBehaviour
                 int dayHash = SceneUtil.GetTagData(go);
                 
                 //只有本月的日期才可以点击。。bg根据日期显示的，要判断方便点击
-                if (DailyScoreUtil.GetMonthDayHash(dayHash) != DateTime.Now.Month)
+                if (DailyScoreUtil.GetMonthDayHash(dayHash) != DateTime.Now.Month || DailyScoreUtil.GetYearDayHash(dayHash) != DateTime.Now.Year)
                 {
                     return;
                 }
@@ -314,7 +314,7 @@ public class ChallengeCalendar : MonoBehaviour
         }
         else
         {
-            SceneUtil.FindChild(dayItem, "bg_before").SetActive(!choose);
+            SceneUtil.FindChild(dayItem, "bg_before").SetActive(!choose && SceneUtil.GetTagData(dayItem) <= mTodayHash);
             SceneUtil.FindChild(dayItem, "bg_today").SetActive(choose);
         }
     }
