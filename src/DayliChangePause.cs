@@ -28,7 +28,6 @@ public class DayliChangePause : Dialog
                 // Asks for confirmation before leaving, then reports entry to the daily screen
                 // from this pause dialog.
                 ShowExitDialog( LayerDef.LAYER_DAILLY_CHALLENGE );
-                AppUtils.Upload101( StatCode.WORD_DAILY_ENTER, string.Empty, string.Empty, 2 ,true);
                 break;
             case "settings":
                 // Show settings dialog.
@@ -59,6 +58,8 @@ public class DayliChangePause : Dialog
                 case "button_negative":
                     dialog2.Dissmiss();
                     PushLayer( layer );
+                    if ( layer == LayerDef.LAYER_DAILLY_CHALLENGE )
+                        AppUtils.Upload101( StatCode.WORD_DAILY_ENTER, string.Empty, string.Empty, 2 ,true);
                     break;
                 case "button_positive":
                     dialog2.Dissmiss();
