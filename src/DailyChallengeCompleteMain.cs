@@ -85,7 +85,7 @@ public class DailyChallengeCompleteMain : LayerMain
                 break;
             case "leave":
                 AdManager.ShowFullScreenAd();
-                PushLayer("DailyChallenge");
+                PopToLayer("DailyChallenge");
                 break;
         }
     }
@@ -234,7 +234,7 @@ public class DailyChallengeCompleteMain : LayerMain
         while (true)
         {
             // Reset on finish so the next failed result animates from 0 again.
-            if (mAnimProgress >= mProgress)
+            if (mAnimProgress > mProgress)
             {
                 mAnimProgress = 0;
                 break;
