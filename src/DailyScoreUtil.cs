@@ -25,7 +25,7 @@ public class DailyScoreUtil
         // it is added.
         if ( !IsCurrentMonth(dayHash) )
         {
-            MonthChange( GetMonthDayHash( dayHash ) );
+            MonthChange( dayHash / 32 );
         }
 
         int currentMonthlyScore = gd.GetInt( KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTHLY_SCORE, 0 );
@@ -98,15 +98,15 @@ public class DailyScoreUtil
     {
         GameData gd = GameData.GetInstance();
         int currentDate = gd.GetInt( KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTH, -1 );      
-        // Only the month field is compared, not the year, so the same month of a different year
-        // counts as the current month.
-        return currentDate == GetMonthDayHash(dayHash);
+        // The year and month fields are compared (dayHash / 32), so the same month of a different
+        // year is another month.
+        return currentDate == dayHash / 32;
     }
     public static void MonthChange( int newMonth )
     {
         GameData gd = GameData.GetInstance();
 
-        // Only the month number is stored here, not the year.
+        // The year and month are stored together here, as Year*16 + Month.
         gd.SetInt( KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTH, newMonth );
         gd.SetInt( KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTHLY_SCORE, 0 );
     }
@@ -118,7 +118,7 @@ public class DailyScoreUtil
 
         if ( !IsCurrentMonth(dayHash) )
         {
-            MonthChange( GetMonthDayHash( dayHash ) );
+            MonthChange( dayHash / 32 );
         }
         return gd.GetInt( KeyDef.GD_DAILY_CHALLENGE_CURRENT_MONTHLY_SCORE, 0 );
     }
