@@ -59,7 +59,9 @@ public class DayliChangePause : Dialog
                     dialog2.Dissmiss();
                     PushLayer( layer );
                     if ( layer == LayerDef.LAYER_DAILLY_CHALLENGE )
+                    {
                         AppUtils.Upload101( StatCode.WORD_DAILY_ENTER, string.Empty, string.Empty, 2 ,true);
+                    }
                     break;
                 case "button_positive":
                     dialog2.Dissmiss();
