@@ -255,9 +255,9 @@ public class KeyFrameAnimation : UIAnimation {
 		}
 		
 		// The name is resolved with Transform.Find relative to parent. An empty name animates
-		// parent itself.
+		// parent itself. Under a parent that was not found, a named child has no target either.
 		if (name != null && name.Length > 0) {
-			tr = parent.Find(name);
+			tr = parent != null ? parent.Find(name) : null;
 		} else {
 			tr = parent;
 		}

@@ -230,5 +230,9 @@ public class RuleTests
         EngineHost.Wait(0.2f);
         Assert.True(ended);
         Assert.False(UIAnimationManager.IsAnimating(root.transform));
+
+        // A target not found leaves its named children without one too: nothing moves, nothing throws.
+        UIAnimationManager.StartAnimation(new TextAsset("{\"name\":\"missing\",\"children\":[{\"name\":\"bg\",\"alpha_frames\":[0,0]}]}"), root.transform);
+        Assert.Equal(1f, root.transform.Find("bg").GetComponent<CanvasGroup>().alpha);
     }
 }
