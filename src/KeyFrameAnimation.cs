@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
+using System.Globalization;
 
 /**
  * 
@@ -175,7 +176,7 @@ public class KeyFrameAnimation : UIAnimation {
 	/// <summary>
 	/// A '-' after the first character splits seconds and frames; a leading '-' is just a negative
 	/// number. A trailing '%' divides by 100, so "50%" gives 0.5. Empty or null gives 0; other bad
-	/// text throws from float.Parse.
+	/// text throws from float.Parse. The decimal point is '.' whatever the device's locale.
 	/// </summary>
 	private float parseFloat(string str) {
 		if (string.IsNullOrEmpty(str)) {
@@ -184,13 +185,13 @@ public class KeyFrameAnimation : UIAnimation {
 		str = str.Trim();
 		if (str.IndexOf("-") > 0) {
 			string[] column = str.Split(TIME_SPLITOR);			
-			float ret = (float.Parse(column[0])) * DEFAULT_FPS + float.Parse(column[1]);
+			float ret = (float.Parse(column[0], CultureInfo.InvariantCulture)) * DEFAULT_FPS + float.Parse(column[1], CultureInfo.InvariantCulture);
 			return ret;
 		}
 		if (str.EndsWith("%")) {
-			return float.Parse(str.Substring(0,str.Length-1)) * 0.01f;
+			return float.Parse(str.Substring(0,str.Length-1), CultureInfo.InvariantCulture) * 0.01f;
 		}
-		return float.Parse(str);
+		return float.Parse(str, CultureInfo.InvariantCulture);
 	}
 	
 	/// <summary>

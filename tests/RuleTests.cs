@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -192,7 +193,11 @@ public class RuleTests
         int clicks = 0;
         UnityEngine.UI.Button button = SceneUtil.AttachNguiButton(go, g => clicks++);
 
+        // The press loads the animation on a device whose locale writes 0,9; the file's 0.9 still reads as 0.9.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         button.onClick.Invoke();
+        CultureInfo.CurrentCulture = culture;
         EngineHost.Wait(0.1f);
         // Animation/button_click scales to 0.9 at frame 3 of 6 (24 fps); a press meanwhile is ignored.
         Assert.InRange(go.transform.localScale.x, 0.85f, 0.95f);
