@@ -284,8 +284,8 @@ public class KeyFrameAnimation : UIAnimation {
 			if (initState == null) {
 				initState = go.AddComponent<UIAnimationInitState>();
 				initState.Init(rotate_px,rotate_py,scale_px,scale_py,false);
-				initState.animating = true;
 			}
+			initState.animating = true;
 			uiAnimationListener = go.GetComponent<UIAnimationListener>();
 			if (uiAnimationListener != null) {
 				uiAnimationListener.OnAnimationStart(this);
