@@ -48,7 +48,7 @@ public class UIAnimationManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Hosts the manager on the root object "Main", creating it if needed. Reset and Animate(0)
-	/// apply the start pose in the same frame.
+	/// apply the start pose in the same frame. An animation still in the list is only restarted.
 	/// </summary>
 	public static void RestartAnimation(UIAnimation anim) {
 		var go = GameObject.Find("/" + MAIN);
@@ -59,7 +59,9 @@ public class UIAnimationManager : MonoBehaviour {
 		if (am == null) {
 			am = go.AddComponent<UIAnimationManager>();
 		}
-		am.mAnimations.Add(anim);
+		if (!am.mAnimations.Contains(anim)) {
+			am.mAnimations.Add(anim);
+		}
 		anim.Reset();
 		anim.Animate(0);		
 	}

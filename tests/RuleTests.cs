@@ -228,6 +228,10 @@ public class RuleTests
         Assert.Equal(60f, root.transform.localPosition.x, 0.5f);
         Assert.Equal(0.25f, root.transform.Find("bg").GetComponent<CanvasGroup>().alpha, 0.01f);
         Assert.Equal(0.25f, root.transform.Find("icon").GetComponent<CanvasGroup>().alpha, 0.01f);
+        // Restarted while running, it plays from its start again at its own speed.
+        UIAnimationManager.RestartAnimation(anim);
+        EngineHost.Wait(0.5f);
+        Assert.Equal(60f, root.transform.localPosition.x, 0.5f);
 
         EngineHost.Wait(1.4f);
         Assert.False(ended);
