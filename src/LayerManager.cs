@@ -184,7 +184,9 @@ public class LayerManager : MonoBehaviour
                 return m_Layers[i];
             }
         }
-        // Unknown names throw, leaving mLayerAnimating true, so later pushes and pops are blocked.
+        // Unknown names throw; the stack is left free for later pushes and pops.
+        mLayerAnimating = false;
+        mLayerToRemoveBegin = mLayerToRemoveEnd = 0;
         throw new Exception("Can not find layer " + layer);
     }
     
@@ -440,6 +442,7 @@ public class LayerManager : MonoBehaviour
         {
             if (layer.name == layerMain.name)
             {
+                Destroy(copy);
                 throw new Exception("This Layer " + layerMain.name + " is already added!");
             }
         }

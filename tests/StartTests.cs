@@ -33,6 +33,10 @@ public class StartTests
 
         Assert.Equal("stack: Crossword", Commands.Stack());
         Assert.True(GameData.GetInstance().GetBool("guide_new_player"));
+        // The guide is destroyed on close: pushing it again throws, and later pushes still work.
+        Assert.Throws<Exception>(() => GameScene.Main.PushLayer("GuideNewPlayer"));
+        Commands.Run("click pause");
+        Assert.Equal("stack: Crossword > Pause", Commands.Stack());
     }
 
     [Fact]
