@@ -33,9 +33,9 @@ public class MainThreadHandler :  MonoBehaviour {
 	
 	void Update () {
 		// Actions run while the lock is held. An action that calls Enqueue from the main thread
-		// still succeeds, because the lock is re-entrant, and that action runs in the same drain.
+		// still succeeds, because the lock is re-entrant, and that action runs in the next Update.
 		lock (actionsLock) {
-			while (actions.Count > 0) {
+			for (int n = actions.Count; n > 0; n--) {
 				Action action = actions.Dequeue();
 				action();
 			}
