@@ -129,7 +129,8 @@ public class ResourceManager:object
                 Debug.LogWarning("Not a AudioClip: " + path);
             }
         }
-        return LoadResource(path, true, TYPE_AUDIOCLIP) as AudioClip;
+        // No default clip: the caller gets null and plays nothing.
+        return null;
     }
 
     /// <summary>
