@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -32,12 +33,14 @@ public class InterpolatorFactory
         //解析
         string[] strings = str.Split(SPLIT_CHARS);
         if (strings.Length <= 0) return null;
-        float param = 0;
+        float param = 1;
         if (strings.Length > 1)
         {
-            // A missing or unparsable parameter leaves param at 0, e.g. "ease-in" gives t^0 = 1
-            // for every t.
-            float.TryParse(strings[1], out param);
+            // A missing or unparsable parameter gives 1: "ease-in" is linear, "sin" one period.
+            if (!float.TryParse(strings[1], NumberStyles.Float, CultureInfo.InvariantCulture, out param))
+            {
+                param = 1;
+            }
         }
         switch(strings[0])
         {
