@@ -88,9 +88,9 @@ public class AwingCoinController : MonoBehaviour
         point = new List<Vector3>();
         for (int i = 0; i < n; i++)
         {
-            Vector3 pos1 = Vector3.Lerp(gameOjbet_tran[0], gameOjbet_tran[1], i / (n / 2.0f));
-            Vector3 pos2 = Vector3.Lerp(gameOjbet_tran[1], gameOjbet_tran[2], i / (n / 2.0f));
-            Vector3 pos = Vector3.Lerp(pos1, pos2, i / (n / 2.0f));
+            Vector3 pos1 = Vector3.Lerp(gameOjbet_tran[0], gameOjbet_tran[1], i / (n - 1.0f));
+            Vector3 pos2 = Vector3.Lerp(gameOjbet_tran[1], gameOjbet_tran[2], i / (n - 1.0f));
+            Vector3 pos = Vector3.Lerp(pos1, pos2, i / (n - 1.0f));
             point.Add(pos);
         }
 
