@@ -49,7 +49,8 @@ public class SpriteAdapter : MonoBehaviour {
         Vector4 border = sprite.border;
         // left, bottom, right, top
         border.Set(border.x - regionK, border.y - regionK, border.z - regionK, border.w - regionK);
-        sprite = Sprite.Create(sprite.texture, rect, sprite.pivot, sprite.pixelsPerUnit, 0, SpriteMeshType.FullRect, border);
+        // Sprite.pivot is in pixels; Create takes it as a fraction of the rect.
+        sprite = Sprite.Create(sprite.texture, rect, new Vector2(sprite.pivot.x / sprite.rect.width, sprite.pivot.y / sprite.rect.height), sprite.pixelsPerUnit, 0, SpriteMeshType.FullRect, border);
 
         sprite.name = extrudedRegionName;
         image.sprite = sprite;
