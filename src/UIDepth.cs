@@ -35,9 +35,9 @@ public class UIDepth : MonoBehaviour {
         }
         else
         {
-            // Renderers shift by the change from the previously applied root order, so repeated
-            // calls do not stack.
-            SetRenderOrder(transform, rootOrder - this.rootOrder);
+            // Renderers shift by the change from the previously applied root order (0 before any),
+            // so repeated calls do not stack.
+            SetRenderOrder(transform, rootOrder - Mathf.Max(this.rootOrder, 0));
         }
 
         this.rootOrder = rootOrder;
