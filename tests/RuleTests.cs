@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -192,7 +193,11 @@ public class RuleTests
         int clicks = 0;
         UnityEngine.UI.Button button = SceneUtil.AttachNguiButton(go, g => clicks++);
 
+        // The press loads the animation on a device whose locale writes 0,9; the file's 0.9 still reads as 0.9.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         button.onClick.Invoke();
+        CultureInfo.CurrentCulture = culture;
         EngineHost.Wait(0.1f);
         // Animation/button_click scales to 0.9 at frame 3 of 6 (24 fps); a press meanwhile is ignored.
         Assert.InRange(go.transform.localScale.x, 0.85f, 0.95f);
@@ -223,6 +228,10 @@ public class RuleTests
         Assert.Equal(60f, root.transform.localPosition.x, 0.5f);
         Assert.Equal(0.25f, root.transform.Find("bg").GetComponent<CanvasGroup>().alpha, 0.01f);
         Assert.Equal(0.25f, root.transform.Find("icon").GetComponent<CanvasGroup>().alpha, 0.01f);
+        // Restarted while running, it plays from its start again at its own speed.
+        UIAnimationManager.RestartAnimation(anim);
+        EngineHost.Wait(0.5f);
+        Assert.Equal(60f, root.transform.localPosition.x, 0.5f);
 
         EngineHost.Wait(1.4f);
         Assert.False(ended);
@@ -230,5 +239,9 @@ public class RuleTests
         EngineHost.Wait(0.2f);
         Assert.True(ended);
         Assert.False(UIAnimationManager.IsAnimating(root.transform));
+
+        // A target not found leaves its named children without one too: nothing moves, nothing throws.
+        UIAnimationManager.StartAnimation(new TextAsset("{\"name\":\"missing\",\"children\":[{\"name\":\"bg\",\"alpha_frames\":[0,0]}]}"), root.transform);
+        Assert.Equal(1f, root.transform.Find("bg").GetComponent<CanvasGroup>().alpha);
     }
 }
