@@ -305,7 +305,7 @@ public class KeyFrameAnimation : UIAnimation {
 	
 	public override bool Animate(float dt){
 		if (initState == null) {
-			return false;
+			return true;
 		}
 		if (go == null) {
 			return true;
