@@ -51,9 +51,10 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 	public Animator m_ScoreTextAnimator;
 
 	List<MatrixLetter> mTouchingLetters = new List<MatrixLetter>();
+	List<MatrixLetter> mFadedLetters = new List<MatrixLetter>();
 	List<MatrixLetter> mLetterPool = new List<MatrixLetter>();
 	AABox m_Ground;
-	float mLetterContainerPaddingBottom;
+	float mLetterContainerPaddingBottom = float.NaN;
 	string mCurrentWord = string.Empty;
 	Vector2 mTouchPos = new Vector2();
 	int mTouchSlopDivide = 16;
@@ -160,8 +161,10 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 		SceneUtil.DestroyChildrenByTag(m_LetterContainer.gameObject, "DynamicAttach");
 		mMap = null;
 		mShuffledIndices = null;
+		mMap2 = null;
 		mLetterPool.Clear();
 		mTouchingLetters.Clear();
+		mFadedLetters.Clear();
 		mGameState = GameState.Normal;
 		mCurrentWord = string.Empty;
 		m_CurrentWord.SetActive(false);
@@ -176,9 +179,9 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 		scaleFactor = Math.Min(scaleFactor, 1.5f);
 		m_LetterContainer.localScale = new Vector3(scaleFactor, scaleFactor, 1);
 		float offset = m_LetterContainer.rect.height - m_LetterHeight * m_Rows * scaleFactor;
-		// The bottom padding is captured only while it is still 0, so repeated StartGame calls
+		// The bottom padding is captured only on the first call, so repeated StartGame calls
 		// keep adding offset/2 to the first value instead of piling offsets up.
-		if (mLetterContainerPaddingBottom == 0) {
+		if (float.IsNaN(mLetterContainerPaddingBottom)) {
 			mLetterContainerPaddingBottom = m_LetterContainer.offsetMin.y;
 		}
 		m_LetterContainer.offsetMin = new Vector2(m_LetterContainer.offsetMin.x, mLetterContainerPaddingBottom + offset / 2);
@@ -422,6 +425,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 				// Clearing the cell is what lets UpdateFalling see a gap above it and drop letters
 				// into it.
 				mMap[letter.row, letter.col] = null;
+				mFadedLetters.Add(letter);
 			}
 		}
 		m_CurrentWord.SetActive(false);
@@ -436,14 +440,14 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 			}
 		}
 
-		foreach (var letter in mTouchingLetters) {
+		foreach (var letter in mFadedLetters) {
 			if (letter.state == MatrixLetterState.Fading) {
 				letter.dim = false;
 				letter.gameObject.SetActive(false);
 				mLetterPool.Add(letter);
 			}
 		}
-		mTouchingLetters.Clear();
+		mFadedLetters.Clear();
 	}
 
 	public void ClearTouchingLetters() {

@@ -114,6 +114,15 @@ public class MatrixModeTests
         Assert.Equal("65", TextOf("coin_text"));
         Assert.StartsWith("3:5", TextOf("time_text"));
 
+        // An even day of the month, from the calendar, gets a bigger 7x6 board: it shuffles too.
+        DateTime today = DateTime.Today;
+        int day = today.Day == 2 ? 4 : 2;
+        Run("click pause", "click calendar", "click button_negative");
+        Run("click day_item(Clone)#" + ((int)today.AddDays(1 - today.Day).DayOfWeek + day), "click start", "click ok");
+        Run("click prop_shuffle");
+        Assert.Equal("55", TextOf("coin_text"));
+        Assert.NotNull(Letter(6, 5));
+
         Run("host Game HandleAppMessage 4104|25|0|set_coin");
         Assert.EndsWith("> MatrixMode > Shop\n", Run("click prop_hint"));
         Assert.Equal(25, GameData.GetInstance().GetInt("coins"));
