@@ -167,6 +167,7 @@ public class MatrixModeMain : LayerMain
         mFreeHintProps = false;
         mFreeShuffleProps = false;
         mFreeTimeProps = false;
+        mUseTimeProp = false;
         string presetMatrixLayout = null;
         // Each of the first three distinct days played gets a preset layout: empty slots (0) are
         // claimed in order by the current day hash, and a day that already holds a slot gets the
@@ -273,6 +274,9 @@ public class MatrixModeMain : LayerMain
 
         mUseTimeProp = false;
         mHasPlayTargetMusic = false;
+        mFirstSelectWord = true;
+        mHasShowLast10seconds = false;
+        mCorrectWordSuccessive = 0;
     }
 
     private void ShowTargetDialog()
@@ -766,7 +770,7 @@ public class MatrixModeMain : LayerMain
         SceneUtil.SetText(SceneUtil.FindChild(gameObject, "coin_text"),
             string.Empty + coinNumber);
     }
-    private void Destroy(){
+    private void OnDestroy(){
         BillingManager.RemovePurchaseUpdateListener(OnPurchaseUpdate);
         AdManager.RemoveADUpdateListener(OnADUpdate);
     }
@@ -814,7 +818,7 @@ public class MatrixModeMain : LayerMain
             return;
         }
 
-        if ( mCorrectWordSuccessive == 5  ) {
+        if ( mCorrectWordSuccessive >= 5  ) {
             rewardWordType = REWARD_WORD_TYPE_FINISH_FIVE_WORD;
             mCorrectWordSuccessive = 0;
             MotivateWordUtil.ShowMotivateWord(rewardWordType, gameObject, m_RewardWordBg, m_RewardWord);
@@ -865,7 +869,7 @@ public class MatrixModeMain : LayerMain
     {
         GameData gd = GameData.GetInstance();
         if (i == 0) {
-            SceneUtil.FindChild(gameObject, "props").SetActive(false);
+            SceneUtil.FindChild(gameObject, "props").SetActive(gd.GetBool("daily_challenge_guide_finish"));
             mShowGuideProps = false;
             SceneUtil.SetImage(m_IconTime, ResourceManager.LoadSprite("UIRes/GeneralDialog/icon_time 1", true));
             SceneUtil.SetImage(m_IconShuffle, ResourceManager.LoadSprite("UIRes/GeneralDialog/icon_shuffle 1", true));
@@ -1002,9 +1006,9 @@ public class MatrixModeMain : LayerMain
     {
         SceneUtil.FindChild(m_PriceHint, "hint_price_text").GetComponent<Text>().color 
             = ColorUtil.HexToColor(restCoin < m_HintCost ? "#ff1a1a" : "#ffffff");
-        if (restCoin < m_TimeCost && !mFreeTimeProps) {
+        if (restCoin < m_TimeCost && !mFreeTimeProps && !mUseTimeProp) {
             setPropTimeState(1);
-        } else if (restCoin >= m_TimeCost && !mFreeTimeProps) {
+        } else if (restCoin >= m_TimeCost && !mFreeTimeProps && !mUseTimeProp) {
             setPropTimeState(2);
         }
 
