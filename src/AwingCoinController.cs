@@ -25,7 +25,7 @@ public class AwingCoinController : MonoBehaviour
     private bool isFirstAwingCoin;
 
     private bool isLastAwingCoin;
-    List<Vector3> gameOjbet_tran = new List<Vector3>();
+    List<Vector3> controlPoints = new List<Vector3>();
 
     List<Vector3> point = new List<Vector3>();
 
@@ -74,11 +74,11 @@ public class AwingCoinController : MonoBehaviour
     public void initBezier(int samplingRate)
     {
         samplingRate = Mathf.Min(samplingRate, 60);
-        gameOjbet_tran.Add(mStartTransform.position);
-        Vector3 pos_1 = (mStartTransform.position + mEndTransform.position) / 2;
-        pos_1.y = mEndTransform.position.y;
-        gameOjbet_tran.Add(pos_1);
-        gameOjbet_tran.Add(mEndTransform.position);
+        controlPoints.Add(mStartTransform.position);
+        Vector3 bendPoint = (mStartTransform.position + mEndTransform.position) / 2;
+        bendPoint.y = mEndTransform.position.y;
+        controlPoints.Add(bendPoint);
+        controlPoints.Add(mEndTransform.position);
 
         Init(samplingRate + 10);
     }
@@ -88,8 +88,8 @@ public class AwingCoinController : MonoBehaviour
         point = new List<Vector3>();
         for (int i = 0; i < n; i++)
         {
-            Vector3 pos1 = Vector3.Lerp(gameOjbet_tran[0], gameOjbet_tran[1], i / (n - 1.0f));
-            Vector3 pos2 = Vector3.Lerp(gameOjbet_tran[1], gameOjbet_tran[2], i / (n - 1.0f));
+            Vector3 pos1 = Vector3.Lerp(controlPoints[0], controlPoints[1], i / (n - 1.0f));
+            Vector3 pos2 = Vector3.Lerp(controlPoints[1], controlPoints[2], i / (n - 1.0f));
             Vector3 pos = Vector3.Lerp(pos1, pos2, i / (n - 1.0f));
             point.Add(pos);
         }
