@@ -10,7 +10,7 @@ public class InterpolatorFactory
     // 使用空格作为分隔符进行解析
     private static readonly char[] SPLIT_CHARS = new[] { ' ' };  
     // 插值器缓存表
-    private static Dictionary<string, Interpolator> sDict = new Dictionary<string, Interpolator>();
+    private static Dictionary<string, Interpolator> sCache = new Dictionary<string, Interpolator>();
 
     public const string EASE_IN = "ease-in";
     public const string EASE_OUT = "ease-out";
@@ -28,21 +28,21 @@ public class InterpolatorFactory
         Interpolator interpolator = null;
         // A hit is returned as is, so every caller asking for the same expression shares one
         // instance; the table is never written here, so every miss parses again.
-        sDict.TryGetValue(str, out interpolator);
+        sCache.TryGetValue(str, out interpolator);
         if (interpolator != null) return interpolator;
         //解析
-        string[] strings = str.Split(SPLIT_CHARS);
-        if (strings.Length <= 0) return null;
+        string[] parts = str.Split(SPLIT_CHARS);
+        if (parts.Length <= 0) return null;
         float param = 1;
-        if (strings.Length > 1)
+        if (parts.Length > 1)
         {
             // A missing or unparsable parameter gives 1: "ease-in" is linear, "sin" one period.
-            if (!float.TryParse(strings[1], NumberStyles.Float, CultureInfo.InvariantCulture, out param))
+            if (!float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out param))
             {
                 param = 1;
             }
         }
-        switch(strings[0])
+        switch(parts[0])
         {
             case SIN :
                 interpolator = new SinInterpolator(param);
