@@ -82,7 +82,7 @@ public class KeyFrameAnimation : UIAnimation {
 		sParsingText = "file: " + path;
 		ani.parse(ResourceManager.LoadAnim(path), null);
 		ani.resPath = path;
-		ani.Init(24f, root, ani.endTime);
+		ani.Init(DEFAULT_FPS, root, ani.endTime);
 		sParsingText = null;
 		return ani;
 	}
@@ -91,7 +91,7 @@ public class KeyFrameAnimation : UIAnimation {
 		KeyFrameAnimation ani = new KeyFrameAnimation();
 		sParsingText = ta.text;
 		ani.parse(JSON.Parse(ta.text), null);
-		ani.Init(24f, root, ani.endTime);
+		ani.Init(DEFAULT_FPS, root, ani.endTime);
 		sParsingText = null;
 		return ani;
 	}
@@ -161,14 +161,14 @@ public class KeyFrameAnimation : UIAnimation {
 		scaleXYInterpolator     = InterpolatorFactory.Get(get("scale_xy_interpolator", root,first_sibling));
 		alphaInterpolator     = InterpolatorFactory.Get(get("alpha_interpolator", root,first_sibling));
 		
-		JSONArray array = get("children", root,first_sibling).AsArray;
-		if (array.Count > 0) {
-			children = new KeyFrameAnimation[array.Count];
+		JSONArray childNodes = get("children", root,first_sibling).AsArray;
+		if (childNodes.Count > 0) {
+			children = new KeyFrameAnimation[childNodes.Count];
 			first_sibling = null;
-			for (int i = 0; i < array.Count; i++) {
+			for (int i = 0; i < childNodes.Count; i++) {
 				children[i] = new KeyFrameAnimation();
-				children[i].parse(array[i], first_sibling);
-				first_sibling = array [0];
+				children[i].parse(childNodes[i], first_sibling);
+				first_sibling = childNodes [0];
 			}
 		}
 	} 
@@ -185,8 +185,7 @@ public class KeyFrameAnimation : UIAnimation {
 		str = str.Trim();
 		if (str.IndexOf("-") > 0) {
 			string[] column = str.Split(TIME_SPLITOR);			
-			float ret = (float.Parse(column[0], CultureInfo.InvariantCulture)) * DEFAULT_FPS + float.Parse(column[1], CultureInfo.InvariantCulture);
-			return ret;
+			return (float.Parse(column[0], CultureInfo.InvariantCulture)) * DEFAULT_FPS + float.Parse(column[1], CultureInfo.InvariantCulture);
 		}
 		if (str.EndsWith("%")) {
 			return float.Parse(str.Substring(0,str.Length-1), CultureInfo.InvariantCulture) * 0.01f;
@@ -199,11 +198,11 @@ public class KeyFrameAnimation : UIAnimation {
 	/// </summary>
 	private float[] parseFloatArray(JSONArray array){
 		if (array.Count > 0) {
-			float[] arr = new float[array.Count];
+			float[] values = new float[array.Count];
 			for (int i = 0;i < array.Count;i++) {
-				arr [i] = parseFloat(array[i]);
+				values [i] = parseFloat(array[i]);
 			}
-			return arr;
+			return values;
 		}
 		return null;
 	}
