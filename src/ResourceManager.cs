@@ -116,7 +116,6 @@ public class ResourceManager:object
 	public static AudioClip LoadAudioClip(string name, bool caching = true)
 	{
 		string path = "Music/" + name;
-        FileNotFoundException error = new FileNotFoundException(path);
         try
         {
             return LoadResource(path, caching, TYPE_AUDIOCLIP) as AudioClip;
@@ -158,11 +157,11 @@ public class ResourceManager:object
     public static string[] GetFiles(string path)
     {
         path = path.Replace('/', '_');
-        JSONArray array = LoadSheet(path);
-        string[] files = new string[array.Count];
+        JSONArray sheet = LoadSheet(path);
+        string[] files = new string[sheet.Count];
         for (int i = 0; i < files.Length; ++i)
         {
-            files[i] = (string)array[i];
+            files[i] = (string)sheet[i];
         }
         return files;
     }
