@@ -70,19 +70,19 @@ public class UIAnimationManager : MonoBehaviour {
 	/// Only keyframe animations set this flag.
 	/// </summary>
 	public static bool IsAnimating(Transform root) {
-		var ii = root.GetComponent<UIAnimationInitState>();
-		if (ii == null) {
+		var initState = root.GetComponent<UIAnimationInitState>();
+		if (initState == null) {
 			return false;
 		}
-		return ii.animating;
+		return initState.animating;
 	}
 	
 	public static bool IsAnimatingClick(Transform root) {
-		var ii = root.GetComponent<UIAnimationInitState>();
-		if (ii == null) {
+		var initState = root.GetComponent<UIAnimationInitState>();
+		if (initState == null) {
 			return false;
 		}
-		return ii.animating && ii.isClickAnimation;
+		return initState.animating && initState.isClickAnimation;
 	}
 	
 }
