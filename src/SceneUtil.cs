@@ -114,7 +114,7 @@ public class SceneUtil
             anim.isClickAnimation = true;
 
             // With an animation, OnClick runs only when the animation ends.
-            anim.endListener = delegate (UIAnimation anim2) {
+            anim.endListener = delegate (UIAnimation endedAnim) {
                 OnClick(go);
             };
         }
@@ -381,7 +381,7 @@ public class SceneUtil
         sceneMaskColor = sDefaultMaskColor;
         UIAnimation anim = UIAnimationManager.StartAnimation("scene_enter", canvas.transform);
         // The switcher hides itself once the enter animation ends.
-        anim.endListener = delegate (UIAnimation anim2) {
+        anim.endListener = delegate (UIAnimation endedAnim) {
             canvas.SetActive(false);
             sSceneMaskOn = false;
         };
