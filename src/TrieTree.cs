@@ -28,7 +28,7 @@ public class TrieTree
             // Any character outside a–z, uppercase included, throws, so callers must pass
             // lowercase words.
             int index = word[i] - 'a';
-            if (index < 0 || index >= 26)
+            if (index < 0 || index >= TrieNode.SIZE)
             {
                 throw new Exception("Invalid word: " + word + ", not all lowercase.");
             }
@@ -51,7 +51,7 @@ public class TrieTree
         for (int i = 0; i < word.Length; ++i)
         {
             int index = word[i] - 'a';
-            if (index < 0 || index >= 26)
+            if (index < 0 || index >= TrieNode.SIZE)
             {
                 throw new Exception("Invalid word: " + word + ", not all lowercase.");
             }
