@@ -61,7 +61,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 	Vector2 mLastAcceptedTouchPos = new Vector2();
 	Vector2 mTouchDirection = new Vector2();
 	MatrixLetter[,] mMap;
-	MatrixLetter[,] mMap2;
+	MatrixLetter[,] mOldMap;
 	Vector2[] mShuffledIndices;
 	Canvas mCanvas;
 	GameState mGameState;
@@ -121,7 +121,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 	MatrixLetter AcquireLetter() {
 		MatrixLetter letter;
 		if (mLetterPool.Count <= 0) {
-			GameObject letterObject = Instantiate(m_LetterPrefab, m_LetterContainer) as GameObject;
+			GameObject letterObject = Instantiate(m_LetterPrefab, m_LetterContainer);
 			letter = letterObject.GetComponent<MatrixLetter>();
 			letter.mLetterImages = m_LetterImages;
 			letter.id = mLetterId++;
@@ -161,7 +161,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 		SceneUtil.DestroyChildrenByTag(m_LetterContainer.gameObject, "DynamicAttach");
 		mMap = null;
 		mShuffledIndices = null;
-		mMap2 = null;
+		mOldMap = null;
 		mLetterPool.Clear();
 		mTouchingLetters.Clear();
 		mFadedLetters.Clear();
@@ -467,10 +467,10 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 			return false;
 		}
 		var dist = letter.position - touchPos;
-		float mDist = Mathf.Max(m_LetterWidth, m_LetterHeight);
+		float letterSize = Mathf.Max(m_LetterWidth, m_LetterHeight);
 		// A touch hits when it is within half the larger letter side of the centre, which is 80
 		// units at 160.
-		return dist.magnitude < mDist * 0.5f;
+		return dist.magnitude < letterSize * 0.5f;
 	}
 
 	void Update() {
@@ -787,8 +787,8 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 		}
 		
 		mVisited[row, col] = true;
-		float flag = UnityEngine.Random.value;
-		int startDir = flag < 0.5f ? dir : UnityEngine.Random.Range(0, DR8.Length);
+		float probKeepDir = UnityEngine.Random.value;
+		int startDir = probKeepDir < 0.5f ? dir : UnityEngine.Random.Range(0, DR8.Length);
 		int dirOffset = startDir;
 		for (int i = 0; i < DR8.Length; i++) {
 			dirOffset = (startDir + i) % DR8.Length;
@@ -808,8 +808,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 	}
 
 	public bool CanHint() {
-		bool can = mGameState == GameState.Normal;
-		return can;
+		return mGameState == GameState.Normal;
 	}
 
 	public void SetHintVisible(bool visible) {
@@ -914,8 +913,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 	}
 
 	public bool CanShuffle() {
-		bool can = mGameState == GameState.Normal;
-		return can;
+		return mGameState == GameState.Normal;
 	}
 
 	public void ShuffleLetters() {
@@ -923,12 +921,12 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 			return;
 		}
 		mGameState = GameState.Shuffling;
-		if (mMap2 == null) {
-			mMap2 = new MatrixLetter[m_Rows, m_Cols];
+		if (mOldMap == null) {
+			mOldMap = new MatrixLetter[m_Rows, m_Cols];
 		}
 		for (int i = 0; i < m_Rows; i++) {
 			for (int j = 0; j < m_Cols; j++) {
-				mMap2[i, j] = mMap[i, j];
+				mOldMap[i, j] = mMap[i, j];
 			}
 		}
 		// Up to three shuffles are tried. If none leaves a findable word, the game ends.
@@ -936,9 +934,9 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 			ShuffleIndices();
 			for (int m = 0; m < mShuffledIndices.Length; m++) {
 				int i = (int)mShuffledIndices[m].x, j = (int)mShuffledIndices[m].y;
-				// mMap2 keeps the old layout so the shuffle reads a stable copy while mMap is
+				// mOldMap keeps the old layout so the shuffle reads a stable copy while mMap is
 				// rewritten.
-				mMap[m / m_Cols, m % m_Cols] = mMap2[i, j];
+				mMap[m / m_Cols, m % m_Cols] = mOldMap[i, j];
 			}
 			bool ret = Hint(true);
 			if (ret) {
@@ -955,7 +953,7 @@ public class LetterMatrix : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 						// Only the last letter's animation ends the shuffle, which shows the hint
 						// and re-enables input.
 						if (i == m_Rows - 1 && j == m_Cols - 1) {
-							anim.endListener = (UIAnimation anim2) => {
+							anim.endListener = (UIAnimation endedAnim) => {
 								RetraceWord();
 								mGameState = GameState.Normal;
 							};
