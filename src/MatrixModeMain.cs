@@ -295,7 +295,7 @@ public class MatrixModeMain : LayerMain
         SceneUtil.SetText(SceneUtil.FindChild(dialog.gameObject, "target_score"), string.Empty + mTargetScore);
         // Dismissing the dialog starts the clock, then the prop guide if active, then the chest
         // countdown.
-        dialog.listener = delegate(Dialog dialog2, GameObject go) {
+        dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
             mTargetDialogShown = true;
             dialog.Dissmiss();
             if (mShowGuideProps) {
@@ -381,8 +381,8 @@ public class MatrixModeMain : LayerMain
     {
         // Progress in percent, capped at 100: score 350 against target 500 gives 70. A target of 0
         // would divide by zero.
-        int val = Mathf.Min(mScore * 100 / mTargetScore, 100);
-        m_ScoreBar.SetProgress(val);
+        int progress = Mathf.Min(mScore * 100 / mTargetScore, 100);
+        m_ScoreBar.SetProgress(progress);
         if (m_ScoreText != null) {
             m_ScoreText.text = string.Empty + mScore;
         }
@@ -535,7 +535,7 @@ public class MatrixModeMain : LayerMain
                 // The chest button is only created by ShowAwingChest, so mAwingChest is set
                 // whenever this name is clicked.
                 AwingChestController controler = mAwingChest.GetComponent<AwingChestController>();
-                ShowAwingChestDialog(4, controler);
+                ShowAwingChestDialog(AdManager.VIDEO_ENTRANCE_MATRIXMODE_AWING_CHEST, controler);
                 break;
             default:
                 break;
@@ -544,9 +544,8 @@ public class MatrixModeMain : LayerMain
 
     public override bool HandleMessage(Message msg)
     {
-        int what = msg.what;
-        switch (what) {
-            case 20008:
+        switch (msg.what) {
+            case MsgCode.MSG_DAILY_CHALLENGE_START_GAME:
                 StartGame(msg.arg1);
                 return true;
         }
@@ -569,7 +568,7 @@ public class MatrixModeMain : LayerMain
     {
         // arg1 carries the score, arg2 the target and the object the day hash; the difficulty tab
         // goes in extra as text.
-        Message msg = Message.Obtain(20006, mScore, mTargetScore, mDayHash.ToString());
+        Message msg = Message.Obtain(MsgCode.MSG_ON_DAILY_CHALLENGE_COMPLETE_SHOW, mScore, mTargetScore, mDayHash.ToString());
         msg.extra = mDifficultyTabId+string.Empty;
         m_GameMain.PushLayer("DailyChallengeComplete", msg);
     }
@@ -938,8 +937,8 @@ public class MatrixModeMain : LayerMain
             RectTransform rt = SceneUtil.FindChild(GuideProps1.gameObject, "gray").
                 GetComponent<RectTransform>();
             GuideProps1.AddMaskAround(rt, Vector2.zero, "0x7F000000");
-            GuideProps1.listener = delegate(Dialog GuideProps11, GameObject go1) {
-                switch (go1.name) {
+            GuideProps1.listener = delegate(Dialog dialog, GameObject go) {
+                switch (go.name) {
                     case "button_positive":
                         GuideProps1.Dissmiss();
                         GuideProps1 = null;
@@ -963,8 +962,8 @@ public class MatrixModeMain : LayerMain
         RectTransform rt = SceneUtil.FindChild(GuideProps2.gameObject, "gray").
             GetComponent<RectTransform>();
         GuideProps2.AddMaskAround(rt, Vector2.zero, "0x7F000000");
-        GuideProps2.listener = delegate(Dialog GuideProps22, GameObject go2) {
-            switch (go2.name) {
+        GuideProps2.listener = delegate(Dialog dialog, GameObject go) {
+            switch (go.name) {
                 case "button_positive":
                     GuideProps2.Dissmiss();
                     GuideProps2 = null;
@@ -983,8 +982,8 @@ public class MatrixModeMain : LayerMain
         RectTransform rt = SceneUtil.FindChild(GuideProps3.gameObject, "gray").
             GetComponent<RectTransform>();
         GuideProps3.AddMaskAround(rt, Vector2.zero, "0x7F000000");
-        GuideProps3.listener = delegate(Dialog GuideProps33, GameObject go3) {
-            switch (go3.name) {
+        GuideProps3.listener = delegate(Dialog dialog, GameObject go) {
+            switch (go.name) {
                 case "button_positive":
                     GuideProps3.Dissmiss();
                     GuideProps3 = null;
@@ -1048,7 +1047,7 @@ public class MatrixModeMain : LayerMain
 
         // Creates the chest once; later calls only reset its controller's m_GameMain.
         if (mAwingChest == null) {
-            mAwingChest = GameObject.Instantiate(m_AwingChestPrefab, gameObject.transform) as GameObject;
+            mAwingChest = GameObject.Instantiate(m_AwingChestPrefab, gameObject.transform);
             SceneUtil.AttachNguiButton(mAwingChest, OnClick, false);
         }
         AwingChestController controler = mAwingChest.GetComponent<AwingChestController>();
@@ -1059,7 +1058,7 @@ public class MatrixModeMain : LayerMain
     { 
         controler.stopAnim();
         GeneralDialog dialog = GeneralDialog.ShowGeneralDialog("MatrixAwingChestDialog", m_GameMain);
-        dialog.listener = delegate(Dialog dialog2, GameObject go) {
+        dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
             switch (go.name) {
                 case "button_negative" :
                     dialog.Dissmiss();
@@ -1116,7 +1115,7 @@ public class MatrixModeMain : LayerMain
             gd.SetBool("matrix_level_awing_chest_shown_" + mDayHash, true);
             Debug.Log("抽奖 ： OnADUpdate, mDayHash = " + mDayHash);
             int entrance = AdManager.videoEntrance;
-            if (entrance == 4) {
+            if (entrance == AdManager.VIDEO_ENTRANCE_MATRIXMODE_AWING_CHEST) {
                 // Passing mUseTimeProp lets the draw take into account that extra time was already
                 // used.
                 switch (RewardPropUtil.GetRewardRandom(mUseTimeProp)) {
