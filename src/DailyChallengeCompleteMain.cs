@@ -65,8 +65,8 @@ public class DailyChallengeCompleteMain : LayerMain
                 if (mProgress == 100)
                 {
                     Message msgAddStar = Message.Obtain(
-                        (int) MsgCode
-                            .MSG_ON_DAILY_CHALLENGE_COMPLETE_HIDE, (int) mDayHash);
+                        MsgCode
+                            .MSG_ON_DAILY_CHALLENGE_COMPLETE_HIDE, mDayHash);
                     m_GameMain.DispatchMessage("DailyChallenge", msgAddStar);
                 }
 
@@ -78,8 +78,8 @@ public class DailyChallengeCompleteMain : LayerMain
                 break;
             case "try_again":
                 AdManager.ShowFullScreenAd();
-                Message msgRestart = Message.Obtain((int) MsgCode
-                    .MSG_DAILY_CHALLENGE_START_GAME, (int) mDayHash);
+                Message msgRestart = Message.Obtain(MsgCode
+                    .MSG_DAILY_CHALLENGE_START_GAME, mDayHash);
                 m_GameMain.PushLayer("MatrixMode", false, msgRestart);
                 AppUtils.Upload101("word_daily_replay", string.Empty, string.Empty, mDifficultyTabId, true);
                 break;
@@ -97,18 +97,17 @@ public class DailyChallengeCompleteMain : LayerMain
         if (mProgress == 100)
         {
             Message msgAddStar = Message.Obtain(
-                (int) MsgCode
-                    .MSG_ON_DAILY_CHALLENGE_COMPLETE_HIDE, (int) mDayHash);
+                MsgCode
+                    .MSG_ON_DAILY_CHALLENGE_COMPLETE_HIDE, mDayHash);
             m_GameMain.DispatchMessage("DailyChallenge", msgAddStar);
         }
     }
 
     public override bool HandleMessage(Message msg)
     {
-        int what = msg.what;
-        switch (what)
+        switch (msg.what)
         {
-            case (int) MsgCode.MSG_ON_DAILY_CHALLENGE_COMPLETE_SHOW:
+            case MsgCode.MSG_ON_DAILY_CHALLENGE_COMPLETE_SHOW:
                
                 //进度条显示部分,成绩超过100，显示100%成功
                 mScore = msg.arg1;
