@@ -62,8 +62,8 @@ public class DailyChallengeMain : LayerMain
         int totalPoint = DailyScoreUtil.GetMonthlyScore( dayHash );       
         m_TotalPointText.text = "" + totalPoint;
 
-        int m_CurrentStarNum = gd.GetInt (KeyDef.GD_DAILY_CHALLENGE_STARS_NUM,0);
-        m_ChestsController.OnShow (m_CurrentStarNum);
+        int starsNum = gd.GetInt (KeyDef.GD_DAILY_CHALLENGE_STARS_NUM,0);
+        m_ChestsController.OnShow (starsNum);
 
         m_ChallengeCalendar.Start();
 
@@ -225,9 +225,9 @@ public class DailyChallengeMain : LayerMain
                     Dialog dialog = GeneralDialog.ShowGeneralDialog( "BackToCrossword", m_GameMain );
                     if ( null != dialog )
                     {
-                        dialog.listener = ( dialog2, go ) =>
+                        dialog.listener = ( clickedDialog, go ) =>
                         {
-                            dialog2.Dissmiss();
+                            clickedDialog.Dissmiss();
                             int levelId = gd.GetInt( KeyDef.GD_UNLOCKED_LEVEL_ID );
                             // The dialog's button plays the most recently unlocked level.
                             m_GameMain.PlayLevel( levelId, false, 4 );
