@@ -49,14 +49,14 @@ public class DayliChangePause : Dialog
         // here.
         GeneralDialog dialog = (GeneralDialog)GeneralDialog.ShowGeneralDialog( "QuitDailyChallengeDialog", m_GameMain );
 
-        dialog.listener = ( dialog2, go ) =>
+        dialog.listener = ( clickedDialog, go ) =>
         {
             switch ( go.name )
             {
                 // In this dialog the negative button confirms leaving and opens the target layer;
                 // the positive button just closes it and play goes on.
                 case "button_negative":
-                    dialog2.Dissmiss();
+                    clickedDialog.Dissmiss();
                     PushLayer( layer );
                     if ( layer == LayerDef.LAYER_DAILLY_CHALLENGE )
                     {
@@ -64,7 +64,7 @@ public class DayliChangePause : Dialog
                     }
                     break;
                 case "button_positive":
-                    dialog2.Dissmiss();
+                    clickedDialog.Dissmiss();
                     break;
             }
         };
