@@ -120,7 +120,7 @@ public class DailyChallengeChestsController : MonoBehaviour
         SetProgress(progress);
         // Nine stars fill the bar, so the stored count wraps; adding 2 to 8 stores 1 while the bar
         // still animates to the full 100.
-        starsNum = (starsNum + starsAdd) % 9;
+        starsNum = (starsNum + starsAdd) % CHESTS_OPEN_SCORE_THREE;
         mGameData.SetInt("daily_challenge_stars_num",starsNum);
     }
 
@@ -251,13 +251,13 @@ public class DailyChallengeChestsController : MonoBehaviour
         yield return new WaitForSeconds(2f);
         // Set only after the 2 second delay, so it reads false until the coins start flying.
         mCoinAnimPlaying = true;
-        CoinUtil.PlayAwingCoinAnim(chest, m_CoinIcon, m_AwingCoinPrefab, coinNum, OnCoinReach, 3);
+        CoinUtil.PlayAwingCoinAnim(chest, m_CoinIcon, m_AwingCoinPrefab, coinNum, OnCoinReach, AwingCoinController.AWING_COIN_LAYER_DAILY_CHALLENGE);
     }
 
     private void OnCoinReach(bool playSound, int entrance, bool lastCoin)
     {
         // Only callbacks from entrance 3, the value passed in PlayCoinAnim, add coins here.
-        if (entrance != 3)
+        if (entrance != AwingCoinController.AWING_COIN_LAYER_DAILY_CHALLENGE)
         {
             return;
         }
