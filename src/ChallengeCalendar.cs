@@ -358,9 +358,9 @@ public class ChallengeCalendar : MonoBehaviour
         if (dayHash==0)//填0的情况不多
         {
             DateTime dateTime = DateTime.Now;
-            int dayNum = DailyScoreUtil.DateToDayHash(dateTime);
+            int todayDayHash = DailyScoreUtil.DateToDayHash(dateTime);
             currentChooseDayHash = DailyScoreUtil.DateToDayHash(dateTime);
-            dayHash = dayNum;
+            dayHash = todayDayHash;
         }
         m_DailyChallengeMain.UpdateStartButton(dayHash);
     }
