@@ -174,7 +174,7 @@ public class CrosswordMain : LayerMain {
 		awingCoinController.setoOrigin(awingCoin.transform);
 		awingCoinController.setTerminus(m_CoinIcon.transform);
 		awingCoinController.initBezier(40);
-		awingCoinController.setCurrentLayer(0);
+		awingCoinController.setCurrentLayer(AwingCoinController.AWING_COIN_LAYER_CROSSWORDMAIN);
 		awingCoinController.setFirstAwingCoin(true);
 		awingCoinController.setLastAwingCoin(false);
 		awingCoinController.setAwingCoinReachListener(OnAwingCoinReach);
@@ -210,7 +210,7 @@ public class CrosswordMain : LayerMain {
 			// Each later letter gets a larger Bezier parameter: index 0 gives 30, index 1 gives
 			// 40, index 4 gives 70.
 			awingCoinController.initBezier(20 + (i + 1) * 10);
-			awingCoinController.setCurrentLayer(0);
+			awingCoinController.setCurrentLayer(AwingCoinController.AWING_COIN_LAYER_CROSSWORDMAIN);
 			if (!hasOneSound) {
 				hasOneSound = true;
 				awingCoinController.setFirstAwingCoin(hasOneSound);
@@ -231,7 +231,7 @@ public class CrosswordMain : LayerMain {
 	/// Only coins launched with entrance 0 are counted here. Each coin adds exactly one coin.
 	/// </summary>
 	private void OnAwingCoinReach(bool playSound, int entrance, bool lastCoin) {
-		if (entrance != 0) {
+		if (entrance != AwingCoinController.AWING_COIN_LAYER_CROSSWORDMAIN) {
 			return;
 		}
 		AddCoin(1, playSound);
@@ -300,7 +300,7 @@ public class CrosswordMain : LayerMain {
 		// reports the level as passed.
 		int passScore = mNewExtraWordScore;
 		if (passLevel) {
-			passScore += m_Panel.score + 0;
+			passScore += m_Panel.score;
 		}
 		// The assignments reset the fields and store 0 in one step, so the bonus can't be paid
 		// twice.
@@ -320,7 +320,7 @@ public class CrosswordMain : LayerMain {
 		GameData data = GameData.GetInstance();
 		JSONObject midLevelJson = data.GetSubJsonInArray(data.GetSubJsonInArray(null, "top_levels", parentIndex), "middle_levels", index);
 		int midLevelProgress = midLevelJson["middle_level_progress"].AsInt;
-		Message msg = Message.Obtain(20003, midLevelProgress, mCurrentMiddleLevelConfig.levels.Count);
+		Message msg = Message.Obtain(MsgCode.MSG_COMPLETE_CROSSWORD, midLevelProgress, mCurrentMiddleLevelConfig.levels.Count);
 		m_GameMain.DispatchMessage("Complete", msg);
 	}
 
@@ -348,7 +348,7 @@ public class CrosswordMain : LayerMain {
 			break;
 		case "extra_words":
 			PushLayer("ExtraWords");
-			Message msg = Message.Obtain(20005, 0, 0, mSelectedExtraWords);
+			Message msg = Message.Obtain(MsgCode.MSG_SET_EXTRA_WORDS, 0, 0, mSelectedExtraWords);
 			m_GameMain.DispatchMessage("ExtraWords", msg);
 			break;
 		case "coin_add":
@@ -362,7 +362,7 @@ public class CrosswordMain : LayerMain {
 		// gift entrance below.
 		case "AwingChest(Clone)":
 			AwingChestController controler = mAwingChest.GetComponent<AwingChestController>();
-			ShowAwingChestDialog(2, controler, GetCurrentLevelId());
+			ShowAwingChestDialog(AdManager.VIDEO_ENTRANCE_CROSSWORD_AWING_CHEST, controler, GetCurrentLevelId());
 			break;
 		case "gift_entrance(Clone)":
 			GiftUtil.getInstance().ShowPromotionalGiftDialog();
@@ -374,7 +374,7 @@ public class CrosswordMain : LayerMain {
 
 	public override bool HandleMessage(Message msg) {
 		switch (msg.what) {
-		case 20002:
+		case MsgCode.MSG_START_CROSSWORD:
 			mCurrentMiddleLevelConfig = msg.obj as MiddleLevelConfig;
 			mCurrentLevelIndex = msg.arg1;
 			StartCrossword();
@@ -433,7 +433,7 @@ public class CrosswordMain : LayerMain {
 		if (add == 0) {
 			return false;
 		}
-		if (add > 1000000 || mCoins + add > 1000000) {
+		if (add > KeyDef.GD_MAX_COINS || mCoins + add > KeyDef.GD_MAX_COINS) {
 			return false;
 		}
 		if (mCoins + add < 0) {
@@ -492,10 +492,10 @@ public class CrosswordMain : LayerMain {
 	private void OnADUpdate(int rewardVideoState, int bannerState, int bannerSize) {
 		if (rewardVideoState == AdManager.REWARD_VIDEO_STATE_FINISH) {
 			switch (AdManager.videoEntrance) {
-			case 1:
+			case AdManager.VIDEO_ENTRANCE_SHOP:
 				UpdateCoins();
 				break;
-			case 2:
+			case AdManager.VIDEO_ENTRANCE_CROSSWORD_AWING_CHEST:
 				// Entrance 2 is the chest dialog, which passes 2 to WatchVideo. The reward is a
 				// free hint, and the chest is marked shown so it won't appear again on this level.
 				m_Panel.Hint(true);
