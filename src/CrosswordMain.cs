@@ -264,7 +264,7 @@ public class CrosswordMain : LayerMain {
 		UIAnimation anim = UIAnimationManager.StartAnimation("shake", mExtraWords.transform);
 		if (!mExtraWordGuideShown) {
 			mExtraWords.SetActive(true);
-			anim.endListener = delegate(UIAnimation anim2) {
+			anim.endListener = delegate(UIAnimation endedAnim) {
 				ShowGuideExtraWords();
 			};
 		}
@@ -531,12 +531,12 @@ public class CrosswordMain : LayerMain {
 			if (!m_GameMain.IsLayerAttached(dialogName)) {
 				Dialog dialog = PlayerGuide.ShowGuideDialog(dialogName, m_GameMain);
 				if (dialog != null) {
-					dialog.listener = delegate(Dialog dialog2, GameObject go) {
+					dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 						switch (go.name) {
 						case "button_negative":
 							GameData data = GameData.GetInstance();
 							data.SetBool("guide_props", true);
-							dialog2.Dissmiss();
+							clickedDialog.Dissmiss();
 							break;
 						}
 					};
@@ -554,12 +554,12 @@ public class CrosswordMain : LayerMain {
 			if (!m_GameMain.IsLayerAttached(dialogName)) {
 				Dialog dialog = PlayerGuide.ShowGuideDialog(dialogName, m_GameMain);
 				if (dialog != null) {
-					dialog.listener = delegate(Dialog dialog2, GameObject go) {
+					dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 						switch (go.name) {
 						case "button_negative":
 							GameData data = GameData.GetInstance();
 							data.SetBool("guide_special_word", true);
-							dialog2.Dissmiss();
+							clickedDialog.Dissmiss();
 							break;
 						}
 					};
@@ -576,13 +576,13 @@ public class CrosswordMain : LayerMain {
 		if (!PlayerGuide.HasExtraWordsGuideShown()) {
 			Dialog dialog = PlayerGuide.ShowGuideDialog("GuideExtraWords", m_GameMain);
 			if (dialog != null) {
-				dialog.listener = delegate(Dialog dialog2, GameObject go) {
+				dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 					switch (go.name) {
 					case "button_negative":
 						GameData data = GameData.GetInstance();
 						data.SetBool("guide_extra_words", true);
 						mExtraWordGuideShown = true;
-						dialog2.Dissmiss();
+						clickedDialog.Dissmiss();
 						break;
 					}
 				};
@@ -599,15 +599,15 @@ public class CrosswordMain : LayerMain {
 	public void OnRedeem(string type, int value) {
 		switch (type) {
 		case "coin":
-			int getCoin = value;
+			int animatedCoins = value;
 			// Any amount above 5 is credited at once, and at most 5 coins are animated. The
 			// animated coins are credited one at a time in OnAwingCoinReach. For example, a value
 			// of 12 adds 7 now and flies 5.
 			if (value > 5) {
 				AddCoin(value - 5);
-				getCoin = 5;
+				animatedCoins = 5;
 			}
-			CoinUtil.PlayAwingCoinAnim(gameObject, m_CoinIcon, m_AwingCoin, getCoin, OnAwingCoinReach);
+			CoinUtil.PlayAwingCoinAnim(gameObject, m_CoinIcon, m_AwingCoin, animatedCoins, OnAwingCoinReach);
 			break;
 		}
 	}
@@ -642,15 +642,15 @@ public class CrosswordMain : LayerMain {
 		Vector2 size = new Vector2(20, 20);
 		string specialWord = m_Panel.GetSpecialWord();
 		List<LetterCell> cells = new List<LetterCell>();
-		bool ret = m_Panel.GetWordCells(specialWord, cells);
-		if (ret) {
-			RectTransform tf0 = cells[0].transform as RectTransform;
-			RectTransform tf1 = cells[cells.Count - 1].transform as RectTransform;
-			dialog.AddMask(tf0, size, MaskType.Top);
-			dialog.AddMask(tf0, size, MaskType.Left);
-			dialog.AddMask(tf1, size, MaskType.Right);
+		bool found = m_Panel.GetWordCells(specialWord, cells);
+		if (found) {
+			RectTransform firstCellRt = cells[0].transform as RectTransform;
+			RectTransform lastCellRt = cells[cells.Count - 1].transform as RectTransform;
+			dialog.AddMask(firstCellRt, size, MaskType.Top);
+			dialog.AddMask(firstCellRt, size, MaskType.Left);
+			dialog.AddMask(lastCellRt, size, MaskType.Right);
 			// The bottom mask uses the first cell, while the right mask uses the last.
-			dialog.AddMask(tf0, size, MaskType.Bottom);
+			dialog.AddMask(firstCellRt, size, MaskType.Bottom);
 		}
 	}
 
@@ -682,7 +682,7 @@ public class CrosswordMain : LayerMain {
 	private void ShowAwingChestDialog(int entrance, AwingChestController controler, int currentLevelId) {
 		controler.stopAnim();
 		GeneralDialog dialog = GeneralDialog.ShowGeneralDialog("AwingChestDialog", m_GameMain);
-		dialog.listener = delegate(Dialog dialog2, GameObject go) {
+		dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 			switch (go.name) {
 				case "button_negative":
 					dialog.Dissmiss();
@@ -727,10 +727,10 @@ public class CrosswordMain : LayerMain {
 
 	public override bool OnBannerChange(int bannerHeight) {
 		RectTransform rt = SceneUtil.FindChildRectTransform(transform, "extra_words");
-		RectTransform rt2 = m_GiftEntrance.transform as RectTransform;
+		RectTransform giftEntranceRt = m_GiftEntrance.transform as RectTransform;
 		// Lifts both bottom widgets to the banner's height so the banner doesn't cover them.
 		rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, bannerHeight);
-		rt2.anchoredPosition = new Vector2(rt2.anchoredPosition.x, bannerHeight);
+		giftEntranceRt.anchoredPosition = new Vector2(giftEntranceRt.anchoredPosition.x, bannerHeight);
 		return true;
 	}
 
