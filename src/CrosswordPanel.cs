@@ -345,7 +345,7 @@ public class CrosswordPanel : MonoBehaviour
         /* 选择的词长度必须大于 1 */
         if (word.Length <= 1)
         {
-            m_CrosswordMain.OnSelectWordResult(1);
+            m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_WRONG);
             return;
         }
 
@@ -354,7 +354,7 @@ public class CrosswordPanel : MonoBehaviour
         if (mExtraWords != null) {
             for (int i = 0; i < mExtraWords.Length; ++i) {
                 if (word == mExtraWords[i]) {
-                    m_CrosswordMain.OnSelectWordResult(3);
+                    m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_RIGHT);
                     m_CrosswordMain.OnExtraWord(word);
                     return;
                 }
@@ -369,7 +369,7 @@ public class CrosswordPanel : MonoBehaviour
             // Only a word that is unknown to the grid breaks the success streak; a repeated word
             // or a bonus word does not.
             correctWordSuccessive = 0;
-            m_CrosswordMain.OnSelectWordResult(1);
+            m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_WRONG);
         }
         else if (itemFound.mSelected)
         {
@@ -383,7 +383,7 @@ public class CrosswordPanel : MonoBehaviour
                 col += DC[itemFound.mDirection];
             }
 
-            m_CrosswordMain.OnSelectWordResult(2);
+            m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_EXIST);
         }
         else
         {
@@ -410,7 +410,7 @@ public class CrosswordPanel : MonoBehaviour
                 col += DC[itemFound.mDirection];
             }
 
-            m_CrosswordMain.OnSelectWordResult(3);
+            m_CrosswordMain.OnSelectWordResult(LetterKey.SELECT_RESULT_RIGHT);
 
             if (word == mSpecialWord) {
                 // The last argument tells the caller that this special word finished the puzzle.
@@ -460,29 +460,29 @@ public class CrosswordPanel : MonoBehaviour
         if (++correctWordSuccessive == 5)
         {
             // 连续5个成功拼对的鼓励词：
-            motivateWordType = 4;
+            motivateWordType = CrosswordMain.REWARD_WORD_TYPE_FINISH_FIVE_WORD;
             correctWordSuccessive = 0;
         }
         else if (firstSelectWord && wordItem.mLength > minLetterWordCount)
         {
             // 第一个成功的拼词：
-            motivateWordType = 3;
+            motivateWordType = CrosswordMain.REWARD_WORD_TYPE_FIRST_WORD;
         }
         else if (isSpecialWord) {
             // 特殊词鼓励词：
-            motivateWordType = 2;
+            motivateWordType = CrosswordMain.REWARD_WORD_TYPE_SPECIAL_WORD;
             isSpecialWord = false;
         }
         else if (wordItem.mLength == maxLetterWordCount && maxLetterWordCount > minLetterWordCount)
         {
             // 成功拼对最长词的鼓励词: 
             // 由于有特殊词，所以这里重复率会特别高。
-            motivateWordType = 1;
+            motivateWordType = CrosswordMain.REWARD_WORD_TYPE_LETTER_MAX;
         }
         else if (mLetterCount[(int)LetterState.Visible] == mLetterTotalCount)
         {
             // 拼词关卡完成鼓励词：
-            motivateWordType = 0;
+            motivateWordType = CrosswordMain.REWARD_WORD_TYPE_LAST_WORD;
         }
 
         // -1 means none of the conditions matched.
