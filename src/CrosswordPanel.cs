@@ -176,7 +176,7 @@ public class CrosswordPanel : MonoBehaviour
         cell.SetPositionAndSize(x, y, mCellSize, mCellSize);
     }
 
-    public void SetPuzzle(JSONNode json, bool editorMode, Sprite[] mLetterImages, bool showSpecialWordCoin)
+    public void SetPuzzle(JSONNode json, bool editorMode, Sprite[] letterImages, bool showSpecialWordCoin)
     {
         Reset();
 
@@ -212,11 +212,11 @@ public class CrosswordPanel : MonoBehaviour
                 char chr = mapLine[row][col];
                 if (chr != SPACE)
                 {
-                    GameObject obj = Instantiate(m_LetterCellPrefab, areaTransform);
+                    GameObject cellObject = Instantiate(m_LetterCellPrefab, areaTransform);
 
                     // 设置填字块的精灵图片、外观形式
-                    LetterCell cell = obj.GetComponent<LetterCell>();
-                    cell.mLetterImages = mLetterImages;
+                    LetterCell cell = cellObject.GetComponent<LetterCell>();
+                    cell.mLetterImages = letterImages;
                     cell.mBgImage1 = m_LetterBg1;
                     cell.mBgImage2 = m_LetterBg2;
                     cell.mBgImageSpecial = m_LetterBgSpecial;
@@ -242,8 +242,8 @@ public class CrosswordPanel : MonoBehaviour
                 {
                     // Editor-only placeholder for a '#' cell. It stays in mCells but not in
                     // mCellMap and is not counted, so it never affects completion.
-                    GameObject obj = Instantiate(m_LetterCellPrefab, areaTransform);
-                    LetterCell cell = obj.GetComponent<LetterCell>();
+                    GameObject cellObject = Instantiate(m_LetterCellPrefab, areaTransform);
+                    LetterCell cell = cellObject.GetComponent<LetterCell>();
                     mCells.Add(cell);
                     cell.letter = ' ';
                     cell.row = row;
@@ -266,7 +266,7 @@ public class CrosswordPanel : MonoBehaviour
         Layout();
     }
 
-    private static string FindWord(string[] map, int mRows, int mCols, int row, int col, int dir)
+    private static string FindWord(string[] map, int rows, int cols, int row, int col, int dir)
     {
        /* If this is not the start of a word, skip.
         * 这个条件的意思是：如果当前字母格的前一个字母不是有效字母，那么当前的字母才是一个词的开头字母 */
@@ -281,7 +281,7 @@ public class CrosswordPanel : MonoBehaviour
         string word = string.Empty;
         int r = row, c = col;
         // The loop stops at the first '#' or at the grid edge.
-        while (r < mRows && c < mCols) {
+        while (r < rows && c < cols) {
             char ch = map[r][c];
             if (ch == SPACE) {
                 break;
@@ -395,16 +395,16 @@ public class CrosswordPanel : MonoBehaviour
             bool[] letterPositionCoin = new bool[50];
             for (int j = 0; j < itemFound.mLength; j++)
             {
-                LetterCell chr = mCellMap[row, col];
-                letterPosition[j] = chr.transform.position;
-                letterPositionCoin[j] = chr.coin;
+                LetterCell cell = mCellMap[row, col];
+                letterPosition[j] = cell.transform.position;
+                letterPositionCoin[j] = cell.coin;
                 // Crossing letters may already be Visible from another word, so only a real state
                 // change moves the counters.
-                if (chr.letterState != LetterState.Visible) {
-                    mLetterCount[(int)chr.letterState]--;
+                if (cell.letterState != LetterState.Visible) {
+                    mLetterCount[(int)cell.letterState]--;
                     mLetterCount[(int)LetterState.Visible]++;
                 }
-                chr.letterState = LetterState.Visible;
+                cell.letterState = LetterState.Visible;
 
                 row += DR[itemFound.mDirection];
                 col += DC[itemFound.mDirection];
@@ -550,17 +550,17 @@ public class CrosswordPanel : MonoBehaviour
                     /* 提示为随机的显示某个字母 */
                     int row = item.mRow + DR[item.mDirection] * j;
                     int col = item.mCol + DC[item.mDirection] * j;
-                    LetterCell chr = mCellMap[row, col];
-                    if (chr.letterState != LetterState.Invisible)
+                    LetterCell cell = mCellMap[row, col];
+                    if (cell.letterState != LetterState.Invisible)
                     {
                         continue;
                     }
 
                     // 该字母块上有金币时播放金币动画
-                    if (chr.coin) {
-                        m_CrosswordMain.PlayAwingCoinAnim(chr.transform.position);
+                    if (cell.coin) {
+                        m_CrosswordMain.PlayAwingCoinAnim(cell.transform.position);
                     }
-                    chr.letterState = LetterState.Hint;
+                    cell.letterState = LetterState.Hint;
                     mLetterCount[(int)LetterState.Invisible]--;
                     mLetterCount[(int)LetterState.Hint]++;
 
@@ -587,12 +587,12 @@ public class CrosswordPanel : MonoBehaviour
     /// <param name="col">被提示的列</param>
     public void ResumeHint(int row, int col)
     {
-        LetterCell chr = mCellMap[row, col];
+        LetterCell cell = mCellMap[row, col];
         // Only hidden letters move to Hint, so restoring the same position twice does not change
         // the counts twice.
-        if (chr.letterState == LetterState.Invisible)
+        if (cell.letterState == LetterState.Invisible)
         {
-            chr.letterState = LetterState.Hint;
+            cell.letterState = LetterState.Hint;
             mLetterCount[(int)LetterState.Invisible]--;
             mLetterCount[(int)LetterState.Hint]++;
         }
@@ -652,29 +652,29 @@ public class CrosswordPanel : MonoBehaviour
         /* 获取哪些字符串不是被'#'隔挡的 */
         String map = (string)json["map"];
         string[] mapLine = map.Split(WORD_SPLITOR);
-        int mRows = mapLine.Length;
-        if (mRows <= 0)
+        int rows = mapLine.Length;
+        if (rows <= 0)
         {
             return outWords;
         }
 
-        int mCols = mapLine[0].Length;
-        for (int row = 0; row < mRows; ++row)
+        int cols = mapLine[0].Length;
+        for (int row = 0; row < rows; ++row)
         {
-            for (int col = 0; col < mCols; ++col)
+            for (int col = 0; col < cols; ++col)
             {
                 char chr = mapLine[row][col];
                 if (chr != SPACE)
                 {
-                    string w1 = FindWord(mapLine, mRows, mCols, row, col, 0);
-                    string w2 = FindWord(mapLine, mRows, mCols, row, col, 3);
-                    if (w1.Length > 1)
+                    string horizontalWord = FindWord(mapLine, rows, cols, row, col, 0);
+                    string verticalWord = FindWord(mapLine, rows, cols, row, col, 3);
+                    if (horizontalWord.Length > 1)
                     {
-                        outWords.Add(w1);
+                        outWords.Add(horizontalWord);
                     }
-                    if (w2.Length > 1)
+                    if (verticalWord.Length > 1)
                     {
-                        outWords.Add(w2);
+                        outWords.Add(verticalWord);
                     }
                 }
             }
