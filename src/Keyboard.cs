@@ -138,25 +138,25 @@ public class Keyboard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         {
 
             /* 生成一个键盘按键 */
-            GameObject obj = Instantiate(m_LetterKeyPrefab, areaTransform);
-            LetterKey key = obj.GetComponent<LetterKey>();
+            GameObject keyObject = Instantiate(m_LetterKeyPrefab, areaTransform);
+            LetterKey key = keyObject.GetComponent<LetterKey>();
             key.mLetterImages = sprites;
             key.letter = letters[i];
             mLetterKeys.Add(key);
 
             /* 生成一个当前显示的词里的字母块*/
-            GameObject objW = Instantiate(m_CurrentWordLetterPrefab, m_CurrentWord.transform);
-            LetterKey keyW = objW.GetComponent<LetterKey>();
-            keyW.mLetterImages = sprites;
-            keyW.letter = letters[i];
-            mCurrentWordLetters.Add(keyW);
+            GameObject wordLetterObject = Instantiate(m_CurrentWordLetterPrefab, m_CurrentWord.transform);
+            LetterKey wordLetter = wordLetterObject.GetComponent<LetterKey>();
+            wordLetter.mLetterImages = sprites;
+            wordLetter.letter = letters[i];
+            mCurrentWordLetters.Add(wordLetter);
             // Wider slot for 'w' in the current-word strip.
             if (letters[i] == 'w') {
-                keyW.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(75, 96);
-                keyW.GetComponent<LayoutElement>().preferredWidth = 75;
+                wordLetter.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(75, 96);
+                wordLetter.GetComponent<LayoutElement>().preferredWidth = 75;
             }
 
-            objW.SetActive(false);
+            wordLetterObject.SetActive(false);
         }
 
         m_CurrentWord.SetActive(false);
@@ -242,24 +242,24 @@ public class Keyboard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             m_CurrentWord.SetActive(true);
             mToHideCurrentWord = false;     // 重置销毁单词
 
-            string str = string.Empty;
+            string word = string.Empty;
             for (int i = 0; i < mActiveKeyIndices.Count; ++i)
             {
                 int keyIndex = mActiveKeyIndices[i];
-                str += mLetterKeys[keyIndex].letter;
+                word += mLetterKeys[keyIndex].letter;
                 // The strip letters are ordered by selection order, not by keyboard order.
                 mCurrentWordLetters[keyIndex].transform.SetSiblingIndex(i);
             }
 
             for (int i = 0; i < mCurrentWordLetters.Count; ++i) {
-                bool mActive = mLetterKeys[i].keyboard_active;
+                bool keyActive = mLetterKeys[i].keyboard_active;
                 bool activeSelf = mCurrentWordLetters[i].gameObject.activeSelf;
-                if (mActive != activeSelf) {
-                    mCurrentWordLetters[i].gameObject.SetActive(mActive);
-                    if (mActive) {
+                if (keyActive != activeSelf) {
+                    mCurrentWordLetters[i].gameObject.SetActive(keyActive);
+                    if (keyActive) {
                         mCurrentWordLetters[i].WordShow();
                     }
-                } else if (mActive) {
+                } else if (keyActive) {
                     // A letter still in its hide animation is shown again, so re-dragging right
                     // after a result does not leave it fading out.
                     if (mCurrentWordLetters[i].m_Animator.GetInteger("WordHideState") != 0) {
@@ -268,7 +268,7 @@ public class Keyboard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
                 }
             }
 
-            mWord = str;
+            mWord = word;
         }
 
         /* 格式指引图。首先指引图是绘制在拖动动作发生时的中心点上的。*/
