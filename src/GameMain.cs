@@ -87,16 +87,16 @@ public class GameMain : LayerManager
         Message msg = Message.Obtain(msgString);
         switch (msg.what)
         {
-            case 4104:
+            case MsgCode.MSG_HANDLE_GOLDEN_FINGER_TO_UNITY:
                 HandleGoldenFinger(msg.arg1, msg.arg2, msg.extra);
                 break;
-            case 12:
+            case MsgCode.MSG_ON_PAUSE:
                 // If extra does not parse, the time becomes 0, and resume then reports 0 seconds
                 // away.
                 long.TryParse(msg.extra, out mPauseTime);
                 OnAppPause();
                 break;
-            case 13:
+            case MsgCode.MSG_ON_RESUME:
                 long.TryParse(msg.extra, out mResumeTime);
                 float seconds = 0f;
                 // Elapsed time is counted only for a valid pause earlier than the resume. The
@@ -136,7 +136,7 @@ public class GameMain : LayerManager
         if (LevelManager.OnCompleteLevel(middleLevelConfig, level))
         {
             complete = true;
-            Message msg = Message.Obtain(20004, 0, 0, null);
+            Message msg = Message.Obtain(MsgCode.MSG_NOTIFY_SOURCE_DATA_CHANGED, 0, 0, null);
 
             DispatchMessage("TopLevels", msg);
             DispatchMessage("MiddleLevel", msg);
@@ -184,7 +184,7 @@ public class GameMain : LayerManager
         //动画目前有些问题，默认改为false
         animate = false;
 
-        Message msg = Message.Obtain(20002, levelIndex, 0, middleLevelConfig);
+        Message msg = Message.Obtain(MsgCode.MSG_START_CROSSWORD, levelIndex, 0, middleLevelConfig);
         PushLayer("Crossword", animate, msg);
     }
 
