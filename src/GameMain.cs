@@ -61,8 +61,8 @@ public class GameMain : LayerManager
         {
             // 156 is a fixed banner height in screen pixels, used only to preview the layout.
             this.OnBannerShow(156);
-            GameObject g = SceneUtil.FindChild(GameObject.Find("/Canvas"), "banner_ad_for_test");
-            g.SetActive(true);
+            GameObject testBanner = SceneUtil.FindChild(GameObject.Find("/Canvas"), "banner_ad_for_test");
+            testBanner.SetActive(true);
         }
     }
 
@@ -222,19 +222,19 @@ public class GameMain : LayerManager
     {
         GameData gd = GameData.GetInstance();
         // The next level is the stored last level id plus one.
-        int last_level_id = gd.GetInt("last_level_id") + 1;
+        int nextLevelId = gd.GetInt("last_level_id") + 1;
         if (isChapterLastLevel)
         {
             // An id past the end goes to PlayLevel, which shows the coming-soon dialog; otherwise
             // the chapter map is shown.
-            if (last_level_id >= LevelManager.mAllLevelConfigs.Count)
-                PlayLevel(last_level_id, false, 3);
+            if (nextLevelId >= LevelManager.mAllLevelConfigs.Count)
+                PlayLevel(nextLevelId, false, 3);
             else
                 PushLayer("TopLevels");
         }
         else
         {
-            PlayLevel(last_level_id, false, 3);
+            PlayLevel(nextLevelId, false, 3);
         }
     }
 
@@ -331,15 +331,15 @@ public class GameMain : LayerManager
 
     public void OnBannerShow(int heightInScreenPixel)
     {
-        Vector2 tmpVec;
-        Vector2 stp = new Vector2(0, heightInScreenPixel);
+        Vector2 localPoint;
+        Vector2 screenPoint = new Vector2(0, heightInScreenPixel);
         // Converts the banner top and the screen bottom into container space, so that the banner
         // height is measured in local units whatever the canvas scale.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, stp, Camera.main, out tmpVec);
-        float y1 = tmpVec.y;
-        stp = new Vector2(0, 0);
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, stp, Camera.main, out tmpVec);
-        float y2 = tmpVec.y;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, screenPoint, Camera.main, out localPoint);
+        float y1 = localPoint.y;
+        screenPoint = new Vector2(0, 0);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, screenPoint, Camera.main, out localPoint);
+        float y2 = localPoint.y;
 
         int heightInLocal = (int)Mathf.Abs(y2 - y1);
 
