@@ -36,7 +36,7 @@ public class CompleteMain : LayerMain
                     int unlocked_level_id = gameData.GetInt("unlocked_level_id");
                     // the player has finished a level above 10			
                     // show the popup of "Daily Challange"				
-                    if (this.hasGuideDailyChallenge() == false && unlocked_level_id >= 10)
+                    if (this.hasGuideDailyChallenge() == false && unlocked_level_id >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
                     {
                         Dialog tmp = GeneralDialog.ShowGeneralDialog("GuideDailyChallenge1", m_GameMain);
                         tmp.listener = OnGuideDailyChallenge;
@@ -162,7 +162,7 @@ public class CompleteMain : LayerMain
     {
         switch (msg.what)
         {
-            case 20003:  // MSG_ID_COMPLETEMAIN_PROGRESS
+            case MsgCode.MSG_COMPLETE_CROSSWORD:  // MSG_ID_COMPLETEMAIN_PROGRESS
                 {
                     int current = msg.arg1;
                     int total = msg.arg2;
@@ -253,7 +253,7 @@ public class CompleteMain : LayerMain
                 dialog.Dissmiss();
                 GameData gameData1 = GameData.GetInstance();
                 gameData1.SetBool("guide_rate_finished", true);
-                AppUtils.SendHostMessage(4110, 0, 0);
+                AppUtils.SendHostMessage(MsgCode.MSG_TURN_TO_GP_VIA_UNITY, 0, 0);
                 AppUtils.Upload101WithTab("word_star_gp", string.Empty, 0);
                 break;
             case "button_feedback_ok":
@@ -262,7 +262,7 @@ public class CompleteMain : LayerMain
                 GameData gameData2 = GameData.GetInstance();
                 gameData2.SetString("guide_feedback_text", input.text);
                 gameData2.SetBool("guide_rate_finished", true);
-                AppUtils.SendHostMessage(4111, 0, 0, input.text);
+                AppUtils.SendHostMessage(MsgCode.MSG_SEND_FEEDBACK_TEXT_VIA_UNITY, 0, 0, input.text);
                 AppUtils.Upload101WithTab("word_feedback_send", string.Empty, 0);
                 break;
         }
@@ -317,7 +317,7 @@ public class CompleteMain : LayerMain
             case "button_positive":
                 dialog.Dissmiss();
                 PushLayer("Home");
-                Message msg = Message.Obtain(20010, 0, 0, null);
+                Message msg = Message.Obtain(MsgCode.MSG_DAILY_CHALLENGE_GUIDE_HOME, 0, 0, null);
                 m_GameMain.DispatchMessage("Home", msg);
                 break;
         }
