@@ -38,8 +38,8 @@ public class CompleteMain : LayerMain
                     // show the popup of "Daily Challange"				
                     if (this.hasGuideDailyChallenge() == false && unlocked_level_id >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
                     {
-                        Dialog tmp = GeneralDialog.ShowGeneralDialog("GuideDailyChallenge1", m_GameMain);
-                        tmp.listener = OnGuideDailyChallenge;
+                        Dialog guideDialog = GeneralDialog.ShowGeneralDialog("GuideDailyChallenge1", m_GameMain);
+                        guideDialog.listener = OnGuideDailyChallenge;
                         gameData.SetBool("guide_daily_challenge", true);
                         break;
                     }
@@ -218,7 +218,7 @@ public class CompleteMain : LayerMain
         Dialog guideRate1 = PlayerGuide.ShowGuideDialog("GuideHavingFun", m_GameMain);
         if (guideRate1 != null)
         {
-            guideRate1.listener = (OnDialogClickDelegate)OnGuideRateClick;
+            guideRate1.listener = OnGuideRateClick;
         }
     }
 
@@ -236,7 +236,7 @@ public class CompleteMain : LayerMain
                 dialog = PlayerGuide.ShowGuideDialog("GuideFeedback", dialog.m_GameMain);
                 if (dialog != null)
                 {
-                    dialog.listener = (OnDialogClickDelegate)OnGuideRateClick;
+                    dialog.listener = OnGuideRateClick;
                 }
                 AppUtils.Upload101WithTab("word_feedback_show", string.Empty, 0);
                 break;
@@ -245,7 +245,7 @@ public class CompleteMain : LayerMain
                 dialog = PlayerGuide.ShowGuideDialog("GuideRateUs", dialog.m_GameMain);
                 if (dialog != null)
                 {
-                    dialog.listener = (OnDialogClickDelegate)OnGuideRateClick;
+                    dialog.listener = OnGuideRateClick;
                 }
                 AppUtils.Upload101WithTab("word_star_show", string.Empty, 0);
                 break;
