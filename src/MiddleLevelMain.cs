@@ -55,10 +55,10 @@ public class MiddleLevelMain : LayerMain
         switch (msg.what)
         {
             // Message 20001 carries the top-level config in obj and the chapter index in arg1.
-            case 20001:
+            case MsgCode.MSG_START_MIDDLE_LEVEL:
                 Init(msg.obj as TopLevelConfig, msg.arg1);
                 break;
-            case 20004:
+            case MsgCode.MSG_NOTIFY_SOURCE_DATA_CHANGED:
                 // 20004 only marks the data dirty; the rebuild waits until OnShow so a hidden
                 // screen is not rebuilt.
                 sourceDataChanged = true;
@@ -199,7 +199,7 @@ public class MiddleLevelMain : LayerMain
 
         var daily = SceneUtil.FindChild(gameObject, "daily_challenge");
         // The daily challenge appears only once unlocked_level_id reaches 10.
-        daily.SetActive(GameData.GetInstance().GetInt("unlocked_level_id") >= 10);
+        daily.SetActive(GameData.GetInstance().GetInt("unlocked_level_id") >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL);
     }
 
     public void OnRedeem(string type, int value)
@@ -211,7 +211,7 @@ public class MiddleLevelMain : LayerMain
                 // the animation finishing.
                 GameData.GetInstance().AddInt("coins", value);
                 CoinUtil.PlayAwingCoinAnim(gameObject, SceneUtil.FindChild(gameObject, "daily_challenge"),
-                    m_AwingCoin, 5, null, 5);
+                    m_AwingCoin, 5, null, AwingCoinController.AWING_COIN_LAYER_MIDLEVELSMAIN);
                 break;
         }
     }
