@@ -43,7 +43,7 @@ public class TopLevelsMain : LayerMain
     {
         switch (msg.what)
         {
-            case 20004:
+            case MsgCode.MSG_NOTIFY_SOURCE_DATA_CHANGED:
                 // Only marks the map dirty; OnShow rebuilds it.
                 sourceDataChanged = true;
                 break;
@@ -110,6 +110,6 @@ public class TopLevelsMain : LayerMain
         int index = SceneUtil.GetTagData(go);
         TopLevelConfig topLevelConfig = SceneUtil.GetTagObject(go) as TopLevelConfig;
 
-        m_GameMain.PushLayer("MiddleLevel", Message.Obtain(20001, index, 0, topLevelConfig));
+        m_GameMain.PushLayer("MiddleLevel", Message.Obtain(MsgCode.MSG_START_MIDDLE_LEVEL, index, 0, topLevelConfig));
     }
 }
