@@ -36,7 +36,7 @@ public class ExtraWordsMain : Dialog
     {
         switch (msg.what)
         {
-            case 20005:
+            case MsgCode.MSG_SET_EXTRA_WORDS:
                 List<string> words = msg.obj as List<string>;
                 // The loop runs to the larger of the two counts. Words beyond the number of child
                 // slots are dropped, and extra slots are hidden.
