@@ -112,21 +112,21 @@ public class MiddleLevelMain : LayerMain
 
             GameObject levelPrefab = unlocked ? m_LevelNormalPrefab : m_LevelLockedPrefab;
 
-            GameObject newGo = Instantiate(levelPrefab, m_LevelsContainer) as GameObject;
-            SceneUtil.ResetTransformOnAttachToCanvas(newGo, false);
-            newGo.name = "level " + (j + 1);
-            SceneUtil.SetTitle(newGo, "Level " + (j + 1));
+            GameObject levelGo = Instantiate(levelPrefab, m_LevelsContainer);
+            SceneUtil.ResetTransformOnAttachToCanvas(levelGo, false);
+            levelGo.name = "level " + (j + 1);
+            SceneUtil.SetTitle(levelGo, "Level " + (j + 1));
 
             if (unlocked)
             {
-                GameObject playBtn = SceneUtil.FindChild(newGo, "play_button");
+                GameObject playBtn = SceneUtil.FindChild(levelGo, "play_button");
                 // Both the button and its background carry the level index and chapter config,
                 // because PlayLevel reads them from whichever one was clicked.
                 SceneUtil.SetTagData(playBtn, j);
                 SceneUtil.SetTagObject(playBtn, middleLevelConfig);
                 SceneUtil.AttachNguiButton(playBtn, OnClick);
 
-                GameObject playBtnBg = SceneUtil.FindChild(newGo, "play_button_rect");
+                GameObject playBtnBg = SceneUtil.FindChild(levelGo, "play_button_rect");
                 SceneUtil.SetTagData(playBtnBg, j);
                 SceneUtil.SetTagObject(playBtnBg, middleLevelConfig);
                 SceneUtil.AttachNguiButton(playBtnBg, OnClick);
@@ -146,10 +146,10 @@ public class MiddleLevelMain : LayerMain
             string letterString = levelConfig.json.Substring(start, end - start);
             letterString = LevelManager.RearrangeLetters(letterString).ToUpper();
 
-            RectTransform lettersContainer = SceneUtil.FindChild(newGo, "icon").transform as RectTransform;
+            RectTransform lettersContainer = SceneUtil.FindChild(levelGo, "icon").transform as RectTransform;
             for (int i = 0; i < letterString.Length; i++)
             {
-                GameObject letter = Instantiate(m_LetterPrefab, lettersContainer) as GameObject;
+                GameObject letter = Instantiate(m_LetterPrefab, lettersContainer);
                 SceneUtil.ResetTransformOnAttachToCanvas(letter, false);
 
                 SceneUtil.SetText(letter, letterString.Substring(i, 1));
