@@ -73,7 +73,7 @@ public class TopLevelsMain : LayerMain
             TopLevelConfig topLevelConfig = LevelManager.mTopLevelConfigs[i];
             JSONObject topJson = data.GetSubJsonInArray(null, "top_levels", i);
 
-            GameObject topGo = Instantiate(m_TopLevelPrefab, m_TopLevelsContainer) as GameObject;
+            GameObject topGo = Instantiate(m_TopLevelPrefab, m_TopLevelsContainer);
             SceneUtil.ResetTransformOnAttachToCanvas(topGo, false);
             topGo.name = topLevelConfig.name;
             SceneUtil.SetTitle(topGo, topLevelConfig.name);
@@ -87,7 +87,7 @@ public class TopLevelsMain : LayerMain
                 // before is finished.
                 bool unlocked = (i == 0 && j == 0) || middleJson["middle_level_unlocked"].AsBool;
 
-                GameObject chapterGo = Instantiate(unlocked ? m_ChapterNormalPrefab : m_ChapterLockedPrefab, chapters) as GameObject;
+                GameObject chapterGo = Instantiate(unlocked ? m_ChapterNormalPrefab : m_ChapterLockedPrefab, chapters);
                 SceneUtil.ResetTransformOnAttachToCanvas(chapterGo, false);
                 chapterGo.name = "Chapter " + (j + 1);
                 SceneUtil.SetTitle(chapterGo, "Chapter " + (j + 1));
