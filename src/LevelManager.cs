@@ -171,11 +171,11 @@ public class LevelManager {
 	}
 	
 	/// <summary>
-	/// Marks every level before the one whose id equals levels as completed and that level as
+	/// Marks every level before the one whose id equals levelId as completed and that level as
 	/// unlocked, then stops; every middle level visited is unlocked and its progress recounted from
 	/// zero.
 	/// </summary>
-	public static void GoldenFingerUnlockLevels(int levels){
+	public static void GoldenFingerUnlockLevels(int levelId){
 		GameData gameData = GameData.GetInstance();
 		bool findLevel=false;
 		for (int i = 0; i < mTopLevelConfigs.Count && !findLevel; i++) {
@@ -192,7 +192,7 @@ public class LevelManager {
 					LevelConfig levelConfig = middleLevelConfig.levels[k];
 					JSONObject levelJson = gameData.GetSubJsonInArray(middleJson, "levels", k);
 					
-					if(levelConfig.id==levels){
+					if(levelConfig.id==levelId){
 						levelJson["level_state"].AsInt = 1;
 						findLevel=true;
 					}else{
