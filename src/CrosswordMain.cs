@@ -163,9 +163,9 @@ public class CrosswordMain : LayerMain {
 		}
 	}
 
-	public void PlayAwingCoinAnim(Vector3 terminus) {
+	public void PlayAwingCoinAnim(Vector3 letterPosition) {
 		Transform camera = Camera.main.transform;
-		Vector3 P0 = camera.InverseTransformPoint(terminus);
+		Vector3 P0 = camera.InverseTransformPoint(letterPosition);
 		// One unit above the letter, in the camera's local space, so the coin starts just over the
 		// cell.
 		P0.y += 1;
