@@ -163,9 +163,9 @@ public class CrosswordMain : LayerMain {
 		}
 	}
 
-	public void PlayAwingCoinAnim(Vector3 terminus) {
+	public void PlayAwingCoinAnim(Vector3 letterPosition) {
 		Transform camera = Camera.main.transform;
-		Vector3 P0 = camera.InverseTransformPoint(terminus);
+		Vector3 P0 = camera.InverseTransformPoint(letterPosition);
 		// One unit above the letter, in the camera's local space, so the coin starts just over the
 		// cell.
 		P0.y += 1;
@@ -174,7 +174,7 @@ public class CrosswordMain : LayerMain {
 		awingCoinController.setoOrigin(awingCoin.transform);
 		awingCoinController.setTerminus(m_CoinIcon.transform);
 		awingCoinController.initBezier(40);
-		awingCoinController.setCurrentLayer(0);
+		awingCoinController.setCurrentLayer(AwingCoinController.AWING_COIN_LAYER_CROSSWORDMAIN);
 		awingCoinController.setFirstAwingCoin(true);
 		awingCoinController.setLastAwingCoin(false);
 		awingCoinController.setAwingCoinReachListener(OnAwingCoinReach);
@@ -210,7 +210,7 @@ public class CrosswordMain : LayerMain {
 			// Each later letter gets a larger Bezier parameter: index 0 gives 30, index 1 gives
 			// 40, index 4 gives 70.
 			awingCoinController.initBezier(20 + (i + 1) * 10);
-			awingCoinController.setCurrentLayer(0);
+			awingCoinController.setCurrentLayer(AwingCoinController.AWING_COIN_LAYER_CROSSWORDMAIN);
 			if (!hasOneSound) {
 				hasOneSound = true;
 				awingCoinController.setFirstAwingCoin(hasOneSound);
@@ -231,7 +231,7 @@ public class CrosswordMain : LayerMain {
 	/// Only coins launched with entrance 0 are counted here. Each coin adds exactly one coin.
 	/// </summary>
 	private void OnAwingCoinReach(bool playSound, int entrance, bool lastCoin) {
-		if (entrance != 0) {
+		if (entrance != AwingCoinController.AWING_COIN_LAYER_CROSSWORDMAIN) {
 			return;
 		}
 		AddCoin(1, playSound);
@@ -264,7 +264,7 @@ public class CrosswordMain : LayerMain {
 		UIAnimation anim = UIAnimationManager.StartAnimation("shake", mExtraWords.transform);
 		if (!mExtraWordGuideShown) {
 			mExtraWords.SetActive(true);
-			anim.endListener = delegate(UIAnimation anim2) {
+			anim.endListener = delegate(UIAnimation endedAnim) {
 				ShowGuideExtraWords();
 			};
 		}
@@ -300,7 +300,7 @@ public class CrosswordMain : LayerMain {
 		// reports the level as passed.
 		int passScore = mNewExtraWordScore;
 		if (passLevel) {
-			passScore += m_Panel.score + 0;
+			passScore += m_Panel.score;
 		}
 		// The assignments reset the fields and store 0 in one step, so the bonus can't be paid
 		// twice.
@@ -320,7 +320,7 @@ public class CrosswordMain : LayerMain {
 		GameData data = GameData.GetInstance();
 		JSONObject midLevelJson = data.GetSubJsonInArray(data.GetSubJsonInArray(null, "top_levels", parentIndex), "middle_levels", index);
 		int midLevelProgress = midLevelJson["middle_level_progress"].AsInt;
-		Message msg = Message.Obtain(20003, midLevelProgress, mCurrentMiddleLevelConfig.levels.Count);
+		Message msg = Message.Obtain(MsgCode.MSG_COMPLETE_CROSSWORD, midLevelProgress, mCurrentMiddleLevelConfig.levels.Count);
 		m_GameMain.DispatchMessage("Complete", msg);
 	}
 
@@ -348,7 +348,7 @@ public class CrosswordMain : LayerMain {
 			break;
 		case "extra_words":
 			PushLayer("ExtraWords");
-			Message msg = Message.Obtain(20005, 0, 0, mSelectedExtraWords);
+			Message msg = Message.Obtain(MsgCode.MSG_SET_EXTRA_WORDS, 0, 0, mSelectedExtraWords);
 			m_GameMain.DispatchMessage("ExtraWords", msg);
 			break;
 		case "coin_add":
@@ -362,7 +362,7 @@ public class CrosswordMain : LayerMain {
 		// gift entrance below.
 		case "AwingChest(Clone)":
 			AwingChestController controler = mAwingChest.GetComponent<AwingChestController>();
-			ShowAwingChestDialog(2, controler, GetCurrentLevelId());
+			ShowAwingChestDialog(AdManager.VIDEO_ENTRANCE_CROSSWORD_AWING_CHEST, controler, GetCurrentLevelId());
 			break;
 		case "gift_entrance(Clone)":
 			GiftUtil.getInstance().ShowPromotionalGiftDialog();
@@ -374,7 +374,7 @@ public class CrosswordMain : LayerMain {
 
 	public override bool HandleMessage(Message msg) {
 		switch (msg.what) {
-		case 20002:
+		case MsgCode.MSG_START_CROSSWORD:
 			mCurrentMiddleLevelConfig = msg.obj as MiddleLevelConfig;
 			mCurrentLevelIndex = msg.arg1;
 			StartCrossword();
@@ -433,7 +433,7 @@ public class CrosswordMain : LayerMain {
 		if (add == 0) {
 			return false;
 		}
-		if (add > 1000000 || mCoins + add > 1000000) {
+		if (add > KeyDef.GD_MAX_COINS || mCoins + add > KeyDef.GD_MAX_COINS) {
 			return false;
 		}
 		if (mCoins + add < 0) {
@@ -492,10 +492,10 @@ public class CrosswordMain : LayerMain {
 	private void OnADUpdate(int rewardVideoState, int bannerState, int bannerSize) {
 		if (rewardVideoState == AdManager.REWARD_VIDEO_STATE_FINISH) {
 			switch (AdManager.videoEntrance) {
-			case 1:
+			case AdManager.VIDEO_ENTRANCE_SHOP:
 				UpdateCoins();
 				break;
-			case 2:
+			case AdManager.VIDEO_ENTRANCE_CROSSWORD_AWING_CHEST:
 				// Entrance 2 is the chest dialog, which passes 2 to WatchVideo. The reward is a
 				// free hint, and the chest is marked shown so it won't appear again on this level.
 				m_Panel.Hint(true);
@@ -531,12 +531,12 @@ public class CrosswordMain : LayerMain {
 			if (!m_GameMain.IsLayerAttached(dialogName)) {
 				Dialog dialog = PlayerGuide.ShowGuideDialog(dialogName, m_GameMain);
 				if (dialog != null) {
-					dialog.listener = delegate(Dialog dialog2, GameObject go) {
+					dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 						switch (go.name) {
 						case "button_negative":
 							GameData data = GameData.GetInstance();
 							data.SetBool("guide_props", true);
-							dialog2.Dissmiss();
+							clickedDialog.Dissmiss();
 							break;
 						}
 					};
@@ -554,12 +554,12 @@ public class CrosswordMain : LayerMain {
 			if (!m_GameMain.IsLayerAttached(dialogName)) {
 				Dialog dialog = PlayerGuide.ShowGuideDialog(dialogName, m_GameMain);
 				if (dialog != null) {
-					dialog.listener = delegate(Dialog dialog2, GameObject go) {
+					dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 						switch (go.name) {
 						case "button_negative":
 							GameData data = GameData.GetInstance();
 							data.SetBool("guide_special_word", true);
-							dialog2.Dissmiss();
+							clickedDialog.Dissmiss();
 							break;
 						}
 					};
@@ -576,13 +576,13 @@ public class CrosswordMain : LayerMain {
 		if (!PlayerGuide.HasExtraWordsGuideShown()) {
 			Dialog dialog = PlayerGuide.ShowGuideDialog("GuideExtraWords", m_GameMain);
 			if (dialog != null) {
-				dialog.listener = delegate(Dialog dialog2, GameObject go) {
+				dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 					switch (go.name) {
 					case "button_negative":
 						GameData data = GameData.GetInstance();
 						data.SetBool("guide_extra_words", true);
 						mExtraWordGuideShown = true;
-						dialog2.Dissmiss();
+						clickedDialog.Dissmiss();
 						break;
 					}
 				};
@@ -599,15 +599,15 @@ public class CrosswordMain : LayerMain {
 	public void OnRedeem(string type, int value) {
 		switch (type) {
 		case "coin":
-			int getCoin = value;
+			int animatedCoins = value;
 			// Any amount above 5 is credited at once, and at most 5 coins are animated. The
 			// animated coins are credited one at a time in OnAwingCoinReach. For example, a value
 			// of 12 adds 7 now and flies 5.
 			if (value > 5) {
 				AddCoin(value - 5);
-				getCoin = 5;
+				animatedCoins = 5;
 			}
-			CoinUtil.PlayAwingCoinAnim(gameObject, m_CoinIcon, m_AwingCoin, getCoin, OnAwingCoinReach);
+			CoinUtil.PlayAwingCoinAnim(gameObject, m_CoinIcon, m_AwingCoin, animatedCoins, OnAwingCoinReach);
 			break;
 		}
 	}
@@ -642,15 +642,15 @@ public class CrosswordMain : LayerMain {
 		Vector2 size = new Vector2(20, 20);
 		string specialWord = m_Panel.GetSpecialWord();
 		List<LetterCell> cells = new List<LetterCell>();
-		bool ret = m_Panel.GetWordCells(specialWord, cells);
-		if (ret) {
-			RectTransform tf0 = cells[0].transform as RectTransform;
-			RectTransform tf1 = cells[cells.Count - 1].transform as RectTransform;
-			dialog.AddMask(tf0, size, MaskType.Top);
-			dialog.AddMask(tf0, size, MaskType.Left);
-			dialog.AddMask(tf1, size, MaskType.Right);
+		bool found = m_Panel.GetWordCells(specialWord, cells);
+		if (found) {
+			RectTransform firstCellRt = cells[0].transform as RectTransform;
+			RectTransform lastCellRt = cells[cells.Count - 1].transform as RectTransform;
+			dialog.AddMask(firstCellRt, size, MaskType.Top);
+			dialog.AddMask(firstCellRt, size, MaskType.Left);
+			dialog.AddMask(lastCellRt, size, MaskType.Right);
 			// The bottom mask uses the first cell, while the right mask uses the last.
-			dialog.AddMask(tf0, size, MaskType.Bottom);
+			dialog.AddMask(firstCellRt, size, MaskType.Bottom);
 		}
 	}
 
@@ -682,7 +682,7 @@ public class CrosswordMain : LayerMain {
 	private void ShowAwingChestDialog(int entrance, AwingChestController controler, int currentLevelId) {
 		controler.stopAnim();
 		GeneralDialog dialog = GeneralDialog.ShowGeneralDialog("AwingChestDialog", m_GameMain);
-		dialog.listener = delegate(Dialog dialog2, GameObject go) {
+		dialog.listener = delegate(Dialog clickedDialog, GameObject go) {
 			switch (go.name) {
 				case "button_negative":
 					dialog.Dissmiss();
@@ -727,10 +727,10 @@ public class CrosswordMain : LayerMain {
 
 	public override bool OnBannerChange(int bannerHeight) {
 		RectTransform rt = SceneUtil.FindChildRectTransform(transform, "extra_words");
-		RectTransform rt2 = m_GiftEntrance.transform as RectTransform;
+		RectTransform giftEntranceRt = m_GiftEntrance.transform as RectTransform;
 		// Lifts both bottom widgets to the banner's height so the banner doesn't cover them.
 		rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, bannerHeight);
-		rt2.anchoredPosition = new Vector2(rt2.anchoredPosition.x, bannerHeight);
+		giftEntranceRt.anchoredPosition = new Vector2(giftEntranceRt.anchoredPosition.x, bannerHeight);
 		return true;
 	}
 

@@ -61,8 +61,8 @@ public class GameMain : LayerManager
         {
             // 156 is a fixed banner height in screen pixels, used only to preview the layout.
             this.OnBannerShow(156);
-            GameObject g = SceneUtil.FindChild(GameObject.Find("/Canvas"), "banner_ad_for_test");
-            g.SetActive(true);
+            GameObject testBanner = SceneUtil.FindChild(GameObject.Find("/Canvas"), "banner_ad_for_test");
+            testBanner.SetActive(true);
         }
     }
 
@@ -87,16 +87,16 @@ public class GameMain : LayerManager
         Message msg = Message.Obtain(msgString);
         switch (msg.what)
         {
-            case 4104:
+            case MsgCode.MSG_HANDLE_GOLDEN_FINGER_TO_UNITY:
                 HandleGoldenFinger(msg.arg1, msg.arg2, msg.extra);
                 break;
-            case 12:
+            case MsgCode.MSG_ON_PAUSE:
                 // If extra does not parse, the time becomes 0, and resume then reports 0 seconds
                 // away.
                 long.TryParse(msg.extra, out mPauseTime);
                 OnAppPause();
                 break;
-            case 13:
+            case MsgCode.MSG_ON_RESUME:
                 long.TryParse(msg.extra, out mResumeTime);
                 float seconds = 0f;
                 // Elapsed time is counted only for a valid pause earlier than the resume. The
@@ -136,7 +136,7 @@ public class GameMain : LayerManager
         if (LevelManager.OnCompleteLevel(middleLevelConfig, level))
         {
             complete = true;
-            Message msg = Message.Obtain(20004, 0, 0, null);
+            Message msg = Message.Obtain(MsgCode.MSG_NOTIFY_SOURCE_DATA_CHANGED, 0, 0, null);
 
             DispatchMessage("TopLevels", msg);
             DispatchMessage("MiddleLevel", msg);
@@ -184,7 +184,7 @@ public class GameMain : LayerManager
         //动画目前有些问题，默认改为false
         animate = false;
 
-        Message msg = Message.Obtain(20002, levelIndex, 0, middleLevelConfig);
+        Message msg = Message.Obtain(MsgCode.MSG_START_CROSSWORD, levelIndex, 0, middleLevelConfig);
         PushLayer("Crossword", animate, msg);
     }
 
@@ -222,19 +222,19 @@ public class GameMain : LayerManager
     {
         GameData gd = GameData.GetInstance();
         // The next level is the stored last level id plus one.
-        int last_level_id = gd.GetInt("last_level_id") + 1;
+        int nextLevelId = gd.GetInt("last_level_id") + 1;
         if (isChapterLastLevel)
         {
             // An id past the end goes to PlayLevel, which shows the coming-soon dialog; otherwise
             // the chapter map is shown.
-            if (last_level_id >= LevelManager.mAllLevelConfigs.Count)
-                PlayLevel(last_level_id, false, 3);
+            if (nextLevelId >= LevelManager.mAllLevelConfigs.Count)
+                PlayLevel(nextLevelId, false, 3);
             else
                 PushLayer("TopLevels");
         }
         else
         {
-            PlayLevel(last_level_id, false, 3);
+            PlayLevel(nextLevelId, false, 3);
         }
     }
 
@@ -331,15 +331,15 @@ public class GameMain : LayerManager
 
     public void OnBannerShow(int heightInScreenPixel)
     {
-        Vector2 tmpVec;
-        Vector2 stp = new Vector2(0, heightInScreenPixel);
+        Vector2 localPoint;
+        Vector2 screenPoint = new Vector2(0, heightInScreenPixel);
         // Converts the banner top and the screen bottom into container space, so that the banner
         // height is measured in local units whatever the canvas scale.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, stp, Camera.main, out tmpVec);
-        float y1 = tmpVec.y;
-        stp = new Vector2(0, 0);
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, stp, Camera.main, out tmpVec);
-        float y2 = tmpVec.y;
+        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, screenPoint, Camera.main, out localPoint);
+        float y1 = localPoint.y;
+        screenPoint = new Vector2(0, 0);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle((m_Container.transform) as RectTransform, screenPoint, Camera.main, out localPoint);
+        float y2 = localPoint.y;
 
         int heightInLocal = (int)Mathf.Abs(y2 - y1);
 

@@ -55,10 +55,10 @@ public class MiddleLevelMain : LayerMain
         switch (msg.what)
         {
             // Message 20001 carries the top-level config in obj and the chapter index in arg1.
-            case 20001:
+            case MsgCode.MSG_START_MIDDLE_LEVEL:
                 Init(msg.obj as TopLevelConfig, msg.arg1);
                 break;
-            case 20004:
+            case MsgCode.MSG_NOTIFY_SOURCE_DATA_CHANGED:
                 // 20004 only marks the data dirty; the rebuild waits until OnShow so a hidden
                 // screen is not rebuilt.
                 sourceDataChanged = true;
@@ -112,21 +112,21 @@ public class MiddleLevelMain : LayerMain
 
             GameObject levelPrefab = unlocked ? m_LevelNormalPrefab : m_LevelLockedPrefab;
 
-            GameObject newGo = Instantiate(levelPrefab, m_LevelsContainer) as GameObject;
-            SceneUtil.ResetTransformOnAttachToCanvas(newGo, false);
-            newGo.name = "level " + (j + 1);
-            SceneUtil.SetTitle(newGo, "Level " + (j + 1));
+            GameObject levelGo = Instantiate(levelPrefab, m_LevelsContainer);
+            SceneUtil.ResetTransformOnAttachToCanvas(levelGo, false);
+            levelGo.name = "level " + (j + 1);
+            SceneUtil.SetTitle(levelGo, "Level " + (j + 1));
 
             if (unlocked)
             {
-                GameObject playBtn = SceneUtil.FindChild(newGo, "play_button");
+                GameObject playBtn = SceneUtil.FindChild(levelGo, "play_button");
                 // Both the button and its background carry the level index and chapter config,
                 // because PlayLevel reads them from whichever one was clicked.
                 SceneUtil.SetTagData(playBtn, j);
                 SceneUtil.SetTagObject(playBtn, middleLevelConfig);
                 SceneUtil.AttachNguiButton(playBtn, OnClick);
 
-                GameObject playBtnBg = SceneUtil.FindChild(newGo, "play_button_rect");
+                GameObject playBtnBg = SceneUtil.FindChild(levelGo, "play_button_rect");
                 SceneUtil.SetTagData(playBtnBg, j);
                 SceneUtil.SetTagObject(playBtnBg, middleLevelConfig);
                 SceneUtil.AttachNguiButton(playBtnBg, OnClick);
@@ -146,10 +146,10 @@ public class MiddleLevelMain : LayerMain
             string letterString = levelConfig.json.Substring(start, end - start);
             letterString = LevelManager.RearrangeLetters(letterString).ToUpper();
 
-            RectTransform lettersContainer = SceneUtil.FindChild(newGo, "icon").transform as RectTransform;
+            RectTransform lettersContainer = SceneUtil.FindChild(levelGo, "icon").transform as RectTransform;
             for (int i = 0; i < letterString.Length; i++)
             {
-                GameObject letter = Instantiate(m_LetterPrefab, lettersContainer) as GameObject;
+                GameObject letter = Instantiate(m_LetterPrefab, lettersContainer);
                 SceneUtil.ResetTransformOnAttachToCanvas(letter, false);
 
                 SceneUtil.SetText(letter, letterString.Substring(i, 1));
@@ -199,7 +199,7 @@ public class MiddleLevelMain : LayerMain
 
         var daily = SceneUtil.FindChild(gameObject, "daily_challenge");
         // The daily challenge appears only once unlocked_level_id reaches 10.
-        daily.SetActive(GameData.GetInstance().GetInt("unlocked_level_id") >= 10);
+        daily.SetActive(GameData.GetInstance().GetInt("unlocked_level_id") >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL);
     }
 
     public void OnRedeem(string type, int value)
@@ -211,7 +211,7 @@ public class MiddleLevelMain : LayerMain
                 // the animation finishing.
                 GameData.GetInstance().AddInt("coins", value);
                 CoinUtil.PlayAwingCoinAnim(gameObject, SceneUtil.FindChild(gameObject, "daily_challenge"),
-                    m_AwingCoin, 5, null, 5);
+                    m_AwingCoin, 5, null, AwingCoinController.AWING_COIN_LAYER_MIDLEVELSMAIN);
                 break;
         }
     }
