@@ -78,8 +78,8 @@ public class AdManager : MonoBehaviour
             return;
         }
 
-        AppUtils.SendHostMessage(4300, AD_GAME_BOTTOM_BANNER, 0);
-        AppUtils.SendHostMessage(4300, AD_GAME_LEVEL_OVER_FULLSCREEN, 0);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_LOAD_BELVERIO_AD, AD_GAME_BOTTOM_BANNER, 0);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_LOAD_BELVERIO_AD, AD_GAME_LEVEL_OVER_FULLSCREEN, 0);
     }
 
     public static void LoadBanner()
@@ -89,7 +89,7 @@ public class AdManager : MonoBehaviour
             return;
         }
 
-        AppUtils.SendHostMessage(4300, AD_GAME_BOTTOM_BANNER, 0);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_LOAD_BELVERIO_AD, AD_GAME_BOTTOM_BANNER, 0);
     }
 
 
@@ -116,7 +116,7 @@ public class AdManager : MonoBehaviour
 
         int BOTTOM = AD_GAME_BOTTOM_BANNER;
         int sizeType = AD_GAME_BOTTOM_BANNER;
-        AppUtils.SendHostMessage(4301, BOTTOM, sizeType);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_BELVERIO_AD, BOTTOM, sizeType);
 
         AdManager.bannerReady = false;
         AdManager.bannerClose = false;
@@ -126,7 +126,7 @@ public class AdManager : MonoBehaviour
     public static void hideBanner()
     {
         int BOTTOM = AD_GAME_BOTTOM_BANNER;
-        AppUtils.SendHostMessage(4302, BOTTOM, 0);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_HIDE_BELVERIO_AD, BOTTOM, 0);
 
         bannerClose = true;
         foreach(OnADUpdateMethod listener in mADUpdateListeners)
@@ -151,13 +151,13 @@ public class AdManager : MonoBehaviour
 
         int GAME = AD_GAME_LEVEL_OVER_FULLSCREEN;
         int levelFinish = AD_GAME_LEVEL_OVER_FULLSCREEN;
-        AppUtils.SendHostMessage(4301, GAME, levelFinish);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_BELVERIO_AD, GAME, levelFinish);
     }
 
 
     public static void ShowRewardVedio(int entrance, int levelId)
     {
-        AppUtils.SendHostMessage(4304, entrance, levelId);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_REWARDED_VIDEO, entrance, levelId);
         RewardVedioReady = false;
     }
 
@@ -168,7 +168,7 @@ public class AdManager : MonoBehaviour
 
         switch (message.what)
         {
-            case 4305:  // AD_BANNER_READY
+            case MsgCode.MSG_NOTIFY_TO_UNITY_BELVERIO_AD_MODULE_LOADED:  // AD_BANNER_READY
                 {
                     int bottom = message.arg1;
                     if (bottom == AD_GAME_BOTTOM_BANNER)
@@ -181,7 +181,7 @@ public class AdManager : MonoBehaviour
 
                     break;
                 }
-            case 4308:  // REWARD_VEDIO_READY
+            case MsgCode.MSG_NOTIFY_TO_UNITY_REWARDED_VIDEO_READY:  // REWARD_VEDIO_READY
                 {
                     AdManager.RewardVedioReady = true;
                     
@@ -198,14 +198,14 @@ public class AdManager : MonoBehaviour
                 {
                     AdManager.RewardVedioReady = false;
 
-                    AppUtils.SendHostMessage(4303, 0, 0);
+                    AppUtils.SendHostMessage(MsgCode.MSG_CHECK_REWARDED_VIDEO_STATE, 0, 0);
 
                     break;
                 }
 
-            case 4310:  // REWARD_VEDIO_IS_FINISHED
+            case MsgCode.MSG_NOTIFY_TO_UNITY_REWARDED_VIDEO_FINISHED:  // REWARD_VEDIO_IS_FINISHED
                 {
-                    AppUtils.SendHostMessage(4303, 0, 0);
+                    AppUtils.SendHostMessage(MsgCode.MSG_CHECK_REWARDED_VIDEO_STATE, 0, 0);
 
                     switch (AdManager.videoEntrance)
                     {
@@ -229,7 +229,7 @@ public class AdManager : MonoBehaviour
                     break;
                 }
 
-            case 4313:    // BANNER_CLOSE2          
+            case MsgCode.MSG_NOTIFY_TO_UNITY_BANNER_CLOSE:    // BANNER_CLOSE2          
                 {
                     AdManager.bannerClose = true;
 
@@ -241,7 +241,7 @@ public class AdManager : MonoBehaviour
                     break;
                 }
 
-            case 4306://AppUtils.AD_BANNER_SHOWN.
+            case MsgCode.MSG_NOTIFY_TO_UNITY_BELVERIO_AD_MODULE_SHOWN://AppUtils.AD_BANNER_SHOWN.
                 {
                     int bottom = message.arg1;
                     int sizeType = message.arg2;
