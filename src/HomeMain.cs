@@ -66,7 +66,7 @@ public class HomeMain : LayerMain
                     {
                         // Message 20011 is sent only after HandleMessage got 20010 and set the
                         // flag; the flag is then cleared so the guide step runs once.
-                        Message msg = Message.Obtain(20011, 0, 0, null);
+                        Message msg = Message.Obtain(MsgCode.MSG_DAILY_CHALLENGE_GUIDE_MAIN, 0, 0, null);
                         m_GameMain.DispatchMessage("DailyChallenge", msg);
                         mHasShowGuideDailyChallenge = false;
                     }
@@ -107,7 +107,7 @@ public class HomeMain : LayerMain
                 {
                     Debug.Log("mExitDialogContentClickCount = " + mExitDialogContentClickCount);
                     GameObject.Find("/Canvas/Layers/QuitGameDialog").GetComponent<GeneralDialog>().Dissmiss();
-                    AppUtils.SendHostMessage(4102, 0, 0);
+                    AppUtils.SendHostMessage(MsgCode.MSG_SHOW_GOLDEN_FINGER_VIA_UNITY, 0, 0);
                 }
             });
         }
@@ -239,7 +239,7 @@ public class HomeMain : LayerMain
     {
         switch (msg.what)
         {
-            case 20010:
+            case MsgCode.MSG_DAILY_CHALLENGE_GUIDE_HOME:
                 // Arms the one-time second guide step sent when the daily challenge button is next
                 // clicked.
                 mHasShowGuideDailyChallenge = true;
