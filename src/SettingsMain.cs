@@ -63,7 +63,7 @@ public class SettingsMain : Dialog
                 dataMusic.SetBool("music_open", closeMusic);
                 break;
             case "rate":
-                AppUtils.SendHostMessage(4110, 0, 0);
+                AppUtils.SendHostMessage(MsgCode.MSG_TURN_TO_GP_VIA_UNITY, 0, 0);
                 break;
             case "arrow_key":
                 Dialog dialog = ShowAboutUsDialog(m_GameMain);
@@ -95,7 +95,7 @@ public class SettingsMain : Dialog
                 Application.OpenURL(FOLLOW_US_ON_FACEBOOK);
                 break;
             case "rate":
-                AppUtils.SendHostMessage(4110, 0, 0);
+                AppUtils.SendHostMessage(MsgCode.MSG_TURN_TO_GP_VIA_UNITY, 0, 0);
                 break;
             case "ad_choice":
                 Application.OpenURL(AD_CHOICE);
