@@ -79,13 +79,13 @@ public class SupportMain : Dialog
         // The request dialog stays up until the reply. On failure it is dismissed below; on
         // success, through DissmissDialogs in GrantRedeem.
         mRequestDialog = GeneralDialog.ShowGeneralDialog("RequestDialog", m_GameMain);
-        AppUtils.SendHostMessage(4112, 0, 0, mCode);
+        AppUtils.SendHostMessage(MsgCode.MSG_CHECK_REDEEM_CODE, 0, 0, mCode);
     }
 
     private void OnRedeemCodeChecked(String msgString)
     {
         Message msg = Message.Obtain(msgString);
-        if (msg.what != 4113)
+        if (msg.what != MsgCode.MSG_RESULT_CHECK_REDEEM_CODE)
         {
             return;
         }
