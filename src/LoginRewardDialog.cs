@@ -40,8 +40,8 @@ public class LoginRewardDialog : Dialog
 
 	public static Dialog ShowLoginRewardDialog(GameMain gameMain,bool hasOtherDialog){
 
-		GameObject obj = ResourceManager.LoadPrefab("UIRes/LoginReward/LoginRewardDialog", false);
-		Dialog dialog = gameMain.AddLayer(obj) as Dialog;
+		GameObject prefab = ResourceManager.LoadPrefab("UIRes/LoginReward/LoginRewardDialog", false);
+		Dialog dialog = gameMain.AddLayer(prefab) as Dialog;
 		if (dialog == null) {
 			return null;
 		}
@@ -114,7 +114,7 @@ public class LoginRewardDialog : Dialog
 			anim.Start(selectedChest);
 			// The listener is set after Start, so it must be attached before the animation can
 			// finish.
-			anim.endListener = (anim21) => {
+			anim.endListener = (endedAnim) => {
 				m_ChestAnimators[selectedChestIndex].SetBool("OpenChest", true);
 			};
 		}
@@ -126,7 +126,7 @@ public class LoginRewardDialog : Dialog
 
 		GameObject target = SceneUtil.FindChild(GameObject.Find("Home"), "coin_icon");
 
-		CoinUtil.PlayAwingCoinAnim(go, target, m_AwingCoin, mRewardBean.mCoinCount,OnAwingCoinReach,2);
+		CoinUtil.PlayAwingCoinAnim(go, target, m_AwingCoin, mRewardBean.mCoinCount,OnAwingCoinReach,AwingCoinController.AWING_COIN_LAYER_HOME);
 
 		// Only the four prize sizes from LuckyConfig report an event code; any other count reports
 		// nothing.
@@ -161,7 +161,7 @@ public class LoginRewardDialog : Dialog
 	/// entrance 2 counts.
 	/// </summary>
 	private void OnAwingCoinReach(bool playSound,int entrance,bool lastCoin){
-		if(entrance!=2){
+		if(entrance!=AwingCoinController.AWING_COIN_LAYER_HOME){
 			return;
 		}
 		CoinUtil.AddCoin (1,playSound,GameObject.Find("coin_text").GetComponent<Text>());
