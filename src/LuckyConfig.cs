@@ -32,9 +32,9 @@ public class LuckyConfig
 			sRewards[i].mRightPercent = sSumPercent;
 		}
 
-		int count=Random.Range(0,sSumPercent);
+		int draw=Random.Range(0,sSumPercent);
 		for(int i=0;i<sRewards.Count;i++){
-			if (count < sRewards[i].mRightPercent)
+			if (draw < sRewards[i].mRightPercent)
 			{
 				mRewardBean = sRewards[i];
 				return mRewardBean;
