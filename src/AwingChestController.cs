@@ -18,8 +18,8 @@ public class AwingChestController : MonoBehaviour {
     {
         if(null != m_Animator)
         {
-            var animStateInfo = m_Animator.GetCurrentAnimatorClipInfo(0);
-            foreach (var item in animStateInfo)
+            var clipInfos = m_Animator.GetCurrentAnimatorClipInfo(0);
+            foreach (var item in clipInfos)
             {
                 if (m_Animator.speed <= 0)
                 {
@@ -36,8 +36,8 @@ public class AwingChestController : MonoBehaviour {
     {
         if(null != m_Animator)
         {
-            var animStateInfo = m_Animator.GetCurrentAnimatorClipInfo(0);
-            foreach (var item in animStateInfo)
+            var clipInfos = m_Animator.GetCurrentAnimatorClipInfo(0);
+            foreach (var item in clipInfos)
             {
                 if (m_Animator.speed > 0)
                 {
