@@ -58,7 +58,7 @@ public class HomeMain : LayerMain
             case "daily_challenge":
                 // The daily challenge unlocks at level id 10, the same threshold OnShow uses to
                 // hide the "coming soon" label.
-                if (GameData.GetInstance().GetInt("unlocked_level_id") >= 10)
+                if (GameData.GetInstance().GetInt("unlocked_level_id") >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
                 {
                     m_GameMain.PushLayer("DailyChallenge", false);
                     // 只显示1次引导.
@@ -132,7 +132,7 @@ public class HomeMain : LayerMain
         m_GiftEntrance.GetComponent<GiftEntranceController>().AddOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow);
 
         int unlock_id = gameData.GetInt("unlocked_level_id");
-        if (unlock_id >= 10)
+        if (unlock_id >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
         {
             SceneUtil.FindChild(gameObject, "coming_soon").SetActive(false);
         }
