@@ -30,7 +30,7 @@ public class AdManager : MonoBehaviour
 
     public GameMain m_GameMain;
 
-    private GeneralDialog rewardVideoLoadingialog;
+    private GeneralDialog rewardVideoLoadingDialog;
 
     public static int videoEntrance;
     public static int videoLevelId;
@@ -114,9 +114,8 @@ public class AdManager : MonoBehaviour
             return;
         }
 
-        int BOTTOM = AD_GAME_BOTTOM_BANNER;
         int sizeType = AD_GAME_BOTTOM_BANNER;
-        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_BELVERIO_AD, BOTTOM, sizeType);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_BELVERIO_AD, AD_GAME_BOTTOM_BANNER, sizeType);
 
         AdManager.bannerReady = false;
         AdManager.bannerClose = false;
@@ -125,8 +124,7 @@ public class AdManager : MonoBehaviour
 
     public static void hideBanner()
     {
-        int BOTTOM = AD_GAME_BOTTOM_BANNER;
-        AppUtils.SendHostMessage(MsgCode.MSG_START_HIDE_BELVERIO_AD, BOTTOM, 0);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_HIDE_BELVERIO_AD, AD_GAME_BOTTOM_BANNER, 0);
 
         bannerClose = true;
         foreach(OnADUpdateMethod listener in mADUpdateListeners)
@@ -149,9 +147,8 @@ public class AdManager : MonoBehaviour
             return;
         }
 
-        int GAME = AD_GAME_LEVEL_OVER_FULLSCREEN;
         int levelFinish = AD_GAME_LEVEL_OVER_FULLSCREEN;
-        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_BELVERIO_AD, GAME, levelFinish);
+        AppUtils.SendHostMessage(MsgCode.MSG_START_SHOW_BELVERIO_AD, AD_GAME_LEVEL_OVER_FULLSCREEN, levelFinish);
     }
 
 
@@ -268,7 +265,7 @@ public class AdManager : MonoBehaviour
     public void showWatchVideoDialog(int entrance, int currentLevelId)
     {
         GeneralDialog dialog = GeneralDialog.ShowGeneralDialog("RewardVideoDialog", m_GameMain);
-        dialog.listener = (dialog2, go) =>
+        dialog.listener = (clickedDialog, go) =>
         {
             switch (go.name)
             {
@@ -305,14 +302,14 @@ public class AdManager : MonoBehaviour
 
     void showWatchVideoLoadingDialog(AwingChestController controler)
     {
-        rewardVideoLoadingialog = GeneralDialog.ShowGeneralDialog("RewardVideoLodingDialog", m_GameMain);
-        rewardVideoLoadingialog.listener = (dialog2, go) =>
+        rewardVideoLoadingDialog = GeneralDialog.ShowGeneralDialog("RewardVideoLodingDialog", m_GameMain);
+        rewardVideoLoadingDialog.listener = (clickedDialog, go) =>
         {
             switch (go.name)
             {
                 case "button_negative":
-                    rewardVideoLoadingialog.Dissmiss();
-                    rewardVideoLoadingialog = null;
+                    rewardVideoLoadingDialog.Dissmiss();
+                    rewardVideoLoadingDialog = null;
 
                     if (controler != null)
                     {
@@ -329,10 +326,10 @@ public class AdManager : MonoBehaviour
 
     void OnVideoReady()
     {
-        if (rewardVideoLoadingialog != null)
+        if (rewardVideoLoadingDialog != null)
         {
-            rewardVideoLoadingialog.Dissmiss();
-            rewardVideoLoadingialog = null;
+            rewardVideoLoadingDialog.Dissmiss();
+            rewardVideoLoadingDialog = null;
             if (awingChestControler != null)
             {
                 awingChestControler.OnAnimFinish();

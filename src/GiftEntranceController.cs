@@ -400,7 +400,7 @@ public class GiftEntranceController : MonoBehaviour, OnGiftEntranceUpdateListene
 				break;
 			}
 			mGrowthDialog.m_GameMain = m_GameMain;
-			mGrowthDialog.listener = delegate (Dialog dialog2, GameObject go) {
+			mGrowthDialog.listener = delegate (Dialog clickedDialog, GameObject go) {
 				switch(go.name) {
 				case "close":
 					mGrowthDialog.Dissmiss();
@@ -453,7 +453,7 @@ public class GiftEntranceController : MonoBehaviour, OnGiftEntranceUpdateListene
 		GameObject scrollviewGo = PromotionalGift.getInstance().LoadPromotionalGiftDialogPrefab();
 		if (promotionalGiftDialog == null) {
 			promotionalGiftDialog = PromotionalGiftDialog.ShowPromotionalGiftDialog(scrollviewGo, m_GameMain);
-			promotionalGiftDialog.listener = delegate (Dialog dialog2, GameObject go) {
+			promotionalGiftDialog.listener = delegate (Dialog clickedDialog, GameObject go) {
 				switch(go.name) {
 				case "close":
 					promotionalGiftDialog.Dissmiss();

@@ -66,7 +66,7 @@ public class SettingsMain : Dialog
                 AppUtils.SendHostMessage(MsgCode.MSG_TURN_TO_GP_VIA_UNITY, 0, 0);
                 break;
             case "arrow_key":
-                Dialog dialog = ShowAboutUsDialog(m_GameMain);
+                ShowAboutUsDialog(m_GameMain);
                 break;
         }
     }

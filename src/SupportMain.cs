@@ -163,10 +163,10 @@ public class SupportMain : Dialog
             // The amount is copied now, so the dialog text and the coins later granted are the
             // same number. sAddCoin is cleared only when the dialog is clicked.
             int coin = sAddCoin;
-            var d = GeneralDialog.ShowGeneralDialog("RedeemCoinDialog", gameMain, delegate(Dialog dialog2, GameObject go)
+            var d = GeneralDialog.ShowGeneralDialog("RedeemCoinDialog", gameMain, delegate(Dialog clickedDialog, GameObject go)
             {
 				sAddCoin = 0;
-                dialog2.Dissmiss();
+                clickedDialog.Dissmiss();
                 onRedeem(REDEEM_TYPE_COIN, coin);
             });
             // Replaces the $(COIN) placeholder with the amount, e.g. 50.
