@@ -58,7 +58,7 @@ public class HomeMain : LayerMain
             case "daily_challenge":
                 // The daily challenge unlocks at level id 10, the same threshold OnShow uses to
                 // hide the "coming soon" label.
-                if (GameData.GetInstance().GetInt("unlocked_level_id") >= 10)
+                if (GameData.GetInstance().GetInt("unlocked_level_id") >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
                 {
                     m_GameMain.PushLayer("DailyChallenge", false);
                     // 只显示1次引导.
@@ -66,7 +66,7 @@ public class HomeMain : LayerMain
                     {
                         // Message 20011 is sent only after HandleMessage got 20010 and set the
                         // flag; the flag is then cleared so the guide step runs once.
-                        Message msg = Message.Obtain(20011, 0, 0, null);
+                        Message msg = Message.Obtain(MsgCode.MSG_DAILY_CHALLENGE_GUIDE_MAIN, 0, 0, null);
                         m_GameMain.DispatchMessage("DailyChallenge", msg);
                         mHasShowGuideDailyChallenge = false;
                     }
@@ -107,7 +107,7 @@ public class HomeMain : LayerMain
                 {
                     Debug.Log("mExitDialogContentClickCount = " + mExitDialogContentClickCount);
                     GameObject.Find("/Canvas/Layers/QuitGameDialog").GetComponent<GeneralDialog>().Dissmiss();
-                    AppUtils.SendHostMessage(4102, 0, 0);
+                    AppUtils.SendHostMessage(MsgCode.MSG_SHOW_GOLDEN_FINGER_VIA_UNITY, 0, 0);
                 }
             });
         }
@@ -132,7 +132,7 @@ public class HomeMain : LayerMain
         m_GiftEntrance.GetComponent<GiftEntranceController>().AddOnNotNeedShowPromotionalGiftDialogListener(OnPromotionalGiftDialogNotShow);
 
         int unlock_id = gameData.GetInt("unlocked_level_id");
-        if (unlock_id >= 10)
+        if (unlock_id >= KeyDef.GD_DAILY_CHALLENGE_MIN_LEVEL)
         {
             SceneUtil.FindChild(gameObject, "coming_soon").SetActive(false);
         }
@@ -239,7 +239,7 @@ public class HomeMain : LayerMain
     {
         switch (msg.what)
         {
-            case 20010:
+            case MsgCode.MSG_DAILY_CHALLENGE_GUIDE_HOME:
                 // Arms the one-time second guide step sent when the daily challenge button is next
                 // clicked.
                 mHasShowGuideDailyChallenge = true;

@@ -79,13 +79,13 @@ public class SupportMain : Dialog
         // The request dialog stays up until the reply. On failure it is dismissed below; on
         // success, through DissmissDialogs in GrantRedeem.
         mRequestDialog = GeneralDialog.ShowGeneralDialog("RequestDialog", m_GameMain);
-        AppUtils.SendHostMessage(4112, 0, 0, mCode);
+        AppUtils.SendHostMessage(MsgCode.MSG_CHECK_REDEEM_CODE, 0, 0, mCode);
     }
 
     private void OnRedeemCodeChecked(String msgString)
     {
         Message msg = Message.Obtain(msgString);
-        if (msg.what != 4113)
+        if (msg.what != MsgCode.MSG_RESULT_CHECK_REDEEM_CODE)
         {
             return;
         }
@@ -163,10 +163,10 @@ public class SupportMain : Dialog
             // The amount is copied now, so the dialog text and the coins later granted are the
             // same number. sAddCoin is cleared only when the dialog is clicked.
             int coin = sAddCoin;
-            var d = GeneralDialog.ShowGeneralDialog("RedeemCoinDialog", gameMain, delegate(Dialog dialog2, GameObject go)
+            var d = GeneralDialog.ShowGeneralDialog("RedeemCoinDialog", gameMain, delegate(Dialog clickedDialog, GameObject go)
             {
 				sAddCoin = 0;
-                dialog2.Dissmiss();
+                clickedDialog.Dissmiss();
                 onRedeem(REDEEM_TYPE_COIN, coin);
             });
             // Replaces the $(COIN) placeholder with the amount, e.g. 50.
